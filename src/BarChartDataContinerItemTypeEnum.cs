@@ -1,0 +1,7 @@
+namespace calronor
+{
+    public enum BarChartDataContinerItemTypeEnum
+    {
+        KPI
+    }
+}

@@ -1,0 +1,7 @@
+namespace calronor
+{
+    public enum CurrentScreenSizeEnum
+    {
+      Normal = 1, Big = 2
+    }
+}

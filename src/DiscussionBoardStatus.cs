@@ -1,0 +1,9 @@
+namespace calronor
+{
+    public class DiscussionBoardStatus
+    {
+        public int DiscussionBoardStatusID { get; set; }
+        public string NameAr { get; set; }
+        public string NameEn { get; set; }
+    }
+}

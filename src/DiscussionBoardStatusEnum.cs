@@ -1,0 +1,8 @@
+namespace calronor
+{
+    public enum DiscussionBoardStatusEnum
+    {
+        OPEN = 1,
+        CLOSED = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace calronor
+{
+    public class EText
+    {
+        public string Text { get; set; }
+
+    }
+}

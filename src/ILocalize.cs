@@ -1,0 +1,10 @@
+using System.Globalization;
+
+namespace calronor
+{
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo(string locale);
+        CultureInfo SetLocale(string locale); 
+    }
+}

@@ -1,0 +1,8 @@
+namespace calronor
+{
+    public enum RiskApprovalRequestTypeEnum
+    {
+        ADDING_REQUEST = 1,
+        EDITING_REQUEST = 2,
+    }
+}

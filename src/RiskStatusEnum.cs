@@ -1,0 +1,8 @@
+namespace calronor
+{
+    public enum RiskStatusEnum
+    {
+        OPEN = 1,
+        CLOSED = 2,
+    }
+}

@@ -1,0 +1,9 @@
+namespace calronor.Utils
+{
+    public enum FontSizeEnum
+    {
+        SMALL,
+        MEDIUM, 
+        LARRGE
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace calronor.Utils
+{
+    public interface ISwitchtableToArabic
+    {
+        List<View> ControlList { get; set; }
+        bool SwitchedToArabic { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace calronor.Utils
+{
+    public enum LabelTypeEnum
+    {
+        CAPTION, VALUE, MENU_LABEL
+    }
+}
