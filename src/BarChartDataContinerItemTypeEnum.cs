@@ -2,6 +2,6 @@ namespace calronor
 {
     public enum BarChartDataContinerItemTypeEnum
     {
-        KPI
+        KPI = 1
     }
 }

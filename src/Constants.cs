@@ -26,4 +26,10 @@ namespace calronor
 		public static string SENIOR_MGMT_RISK_MONITOR_PANEL = "SENIOR_MGMT_RISK_MONITOR_PANEL";
 	}
 
+	public enum ELEMENT_CODES
+	{
+		EDIT,
+		SHOW_MONITOR_PANEL_DETAILS
+	}
+
 }

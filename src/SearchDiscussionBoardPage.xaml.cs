@@ -32,7 +32,7 @@ namespace calronor {
 
 			if ( riskID > 0 ) {
 				RiskId = riskID.ToString ();
-				FinancialEntityTypeId = ( ( int ) FinancialEntityTypeEnum.RISK ).ToString ();
+				FinancialEntityTypeId = ( ( int ) FinancialEntityTypesEnum.Risk ).ToString ();
 			}
 
 			UnreadOnlySwitch.IsToggled = showUnreadOnly;
@@ -72,7 +72,7 @@ namespace calronor {
 						TypePicker.IsEnabled = false;
 						int count = 0;
 						foreach ( FinancialEntityType type in financialEntityTypes ) {
-							if ( type.FinancialEntityTypeID == ( ( int ) FinancialEntityTypeEnum.RISK ) ) {
+							if ( type.FinancialEntityTypeID == ( ( int ) FinancialEntityTypesEnum.Risk ) ) {
 								TypePicker.SelectedIndex = count + 1;
 							}
 							count++;

@@ -225,7 +225,7 @@ namespace calronor.Pages.RiskManagement
             if (!String.IsNullOrEmpty(r.InitialResponsePlanPath))
             {
                 Label l = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, TextColor = Color.Blue, Text = AppResources.current_initial_response_plan_file, FontAttributes = FontAttributes.Italic };
-                String filePath = "http://203.0.113.10:/" + r.InitialResponsePlanPath.Substring(1).Replace('\\', '/');
+                String filePath = new Uri(new Uri(Settings.WebServiceAddress), "/") + r.InitialResponsePlanPath.Substring(1).Replace('\\', '/');
                 l.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>
@@ -272,7 +272,7 @@ namespace calronor.Pages.RiskManagement
             if (!String.IsNullOrEmpty(r.ContingencyPlanPath))
             {
                 Label l = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, Text = AppResources.current_contingency_response_plan_file, TextColor = Color.Blue, FontAttributes = FontAttributes.Italic };
-                String filePath = "http://203.0.113.10:/" + r.ContingencyPlanPath.Substring(1).Replace('\\', '/');
+                String filePath = new Uri(new Uri(Settings.WebServiceAddress), "/") + r.ContingencyPlanPath.Substring(1).Replace('\\', '/');
                 l.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>
@@ -292,7 +292,7 @@ namespace calronor.Pages.RiskManagement
             {
                 panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.plan_execution_result, DataManager.IsArabic ? r.ArabicContingencyPlanResult : r.EnglishContingencyPlanResult));
                 panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.achieved_risk_priority_after_execution, DataManager.IsArabic ? r.ArabicAchievedContingencyRiskPriority : r.EnglishAchievedContingencyRiskPriority));
-                panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.plan_execution_failure_reason, r.InitialResponsePlanFailureReason));
+                panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.plan_execution_failure_reason, r.ContingencyPlanFailureReason));
             }
 
             panel.GestureRecognizers.Add(new TapGestureRecognizer
@@ -316,7 +316,7 @@ namespace calronor.Pages.RiskManagement
             if (!String.IsNullOrEmpty(r.FallBackPlanPath))
             {
                 Label l = new Label { HorizontalOptions = LayoutOptions.FillAndExpand, Text = AppResources.current_fallback_response_plan_file, TextColor = Color.Blue, FontAttributes = FontAttributes.Italic };
-                String filePath = "http://203.0.113.10:/" + r.FallBackPlanPath.Substring(1).Replace('\\', '/');
+                String filePath = new Uri(new Uri(Settings.WebServiceAddress), "/") + r.FallBackPlanPath.Substring(1).Replace('\\', '/');
                 l.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>

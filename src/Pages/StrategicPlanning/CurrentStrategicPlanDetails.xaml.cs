@@ -133,7 +133,7 @@ namespace calronor.Pages.StrategicPlanning
 
                     if (parentData.LevelConfiguration > 0)
                     {
-                        if (CurrentDisplayType == StrategicPlanDisplayTypeEnum.None)
+                        if (CurrentDisplayType == StrategicPlanDisplayTypeEnum.Levels)
                         {
                             GetStrategicPlanLevelInstances(parentData.SWOTAnalysisID);
                             lblChildItemName.Text = calronor.Resx.AppResources.Themes;
@@ -146,7 +146,7 @@ namespace calronor.Pages.StrategicPlanning
                     }
                     else
                     {
-                        if (CurrentDisplayType == StrategicPlanDisplayTypeEnum.None)
+                        if (CurrentDisplayType == StrategicPlanDisplayTypeEnum.Levels)
                         {
                             GetStrategicGoals(parentData.SWOTAnalysisID);
                             lblChildItemName.Text = calronor.Resx.AppResources.goals;

@@ -90,14 +90,14 @@ namespace calronor.Pages.StrategicPlanning
             // otherwise. For example, planned 60 and actual 45 gives red, while 60 and 60 gives
             // green because the test is strictly greater-than.
             RadialGaugeDataContainer actualProgressContainer = new RadialGaugeDataContainer
-            { Value = data.ActualProgress, Symbol=" %",RadialColor=data.PlannedProgress>data.ActualProgress? Color.FromHex("#b94a48") : Color.FromHex("#5cb85c")};
+            { Value = (double)data.ActualProgress, Symbol=" %",RadialColor=data.PlannedProgress>data.ActualProgress? Color.FromHex("#b94a48") : Color.FromHex("#5cb85c")};
             RadialGaugeDataContainer targetProgressContainer = new RadialGaugeDataContainer
-            { Value = data.PlannedProgress, Symbol = " %", RadialColor = Color.FromHex("#5cb85c") };
+            { Value = (double)data.PlannedProgress, Symbol = " %", RadialColor = Color.FromHex("#5cb85c") };
             // The risk and KPI gauges are capped at 10 through MaxValue, and each picks its colour
             // from its own score. The progress gauges set no MaxValue.
-            RadialGaugeDataContainer riskScoreContainer = new RadialGaugeDataContainer { Value = data.RiskScore,RadialColor=AppUtils.GetRiskScoreColor(data.RiskScore),MaxValue=10 };
+            RadialGaugeDataContainer riskScoreContainer = new RadialGaugeDataContainer { Value = (double)data.RiskScore,RadialColor=AppUtils.GetRiskScoreColor((double)data.RiskScore),MaxValue=10 };
             RadialGaugeDataContainer kpiScoreContainer = new RadialGaugeDataContainer
-            { Value = data.KPIScore, RadialColor = AppUtils.GetKPIScoreColor(data.KPIScore), MaxValue = 10 };
+            { Value = (double)data.KPIScore, RadialColor = AppUtils.GetKPIScoreColor((double)data.KPIScore), MaxValue = 10 };
             AppUtils.PerformLoadDoughnutChart(actualProgressStackLayout, AppResources.actual_progress, actualProgressContainer);
             AppUtils.PerformLoadDoughnutChart(targetProgressStackLayout, AppResources.target_progress, targetProgressContainer);
             AppUtils.PerformLoadDoughnutChart(riskScoreStackLayout, AppResources.risk_score, riskScoreContainer);
@@ -125,10 +125,10 @@ namespace calronor.Pages.StrategicPlanning
             }
             // Each budget pie has two slices: spent, and approved minus spent. For example,
             // approved 100000 and spent 30000 gives slices of 30000 and 70000.
-            List<PieChartDataContainer> totalBudgetData = new List<PieChartDataContainer>() { new PieChartDataContainer { Value = data.TotalSpentBudget, ArabicKey = AppResources.spent_budget,EnglishKey=AppResources.spent_budget },
-                                                                                          new PieChartDataContainer { Value = data.TotalApprovedBudget-data.TotalSpentBudget, ArabicKey = AppResources.remaining,EnglishKey=AppResources.remaining } };
-            List<PieChartDataContainer> currentYearBudgetData = new List<PieChartDataContainer>() { new PieChartDataContainer { Value = data.YearlySpentBudget, ArabicKey = AppResources.spent_budget,EnglishKey=AppResources.spent_budget },
-                                                                                          new PieChartDataContainer { Value = data.YearlyApprovedBudget-data.YearlySpentBudget, ArabicKey = AppResources.remaining,EnglishKey=AppResources.remaining } };
+            List<PieChartDataContainer> totalBudgetData = new List<PieChartDataContainer>() { new PieChartDataContainer { Value = (double)data.TotalSpentBudget, ArabicKey = AppResources.spent_budget,EnglishKey=AppResources.spent_budget },
+                                                                                          new PieChartDataContainer { Value = (double)(data.TotalApprovedBudget-data.TotalSpentBudget), ArabicKey = AppResources.remaining,EnglishKey=AppResources.remaining } };
+            List<PieChartDataContainer> currentYearBudgetData = new List<PieChartDataContainer>() { new PieChartDataContainer { Value = (double)data.YearlySpentBudget, ArabicKey = AppResources.spent_budget,EnglishKey=AppResources.spent_budget },
+                                                                                          new PieChartDataContainer { Value = (double)(data.YearlyApprovedBudget-data.YearlySpentBudget), ArabicKey = AppResources.remaining,EnglishKey=AppResources.remaining } };
             // Colours match slices by index, so spent is red and remaining is green, in both
             // budget charts.
             List<Color> budgetColor = new List<Color>() { Color.Red, Color.Green };

@@ -3,7 +3,7 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using System;
 using calronor.Models;
-using calronor.Webservice;
+using calronor.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
