@@ -12,12 +12,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using calronor.Utils;
 using calronor.Models;
 using calronor.Resx;
 using System.Runtime;
 
 
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace calronor
 {
     public partial class App : Application
