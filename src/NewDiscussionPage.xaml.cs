@@ -65,8 +65,9 @@ namespace calronor
 								AllMembersList.Remove(p);
 								AddedMembersList.Add(p);
 								AddUserItemView(p);
-								UsersPicker.Items.RemoveAt(UsersPicker.SelectedIndex);
 								UsersPicker.SelectedIndex = -1;
+								// The picker still reads the picked item after this handler, so the item leaves it afterwards.
+								Device.BeginInvokeOnMainThread(() => UsersPicker.Items.Remove(p.Name));
 							}
 						};
 
