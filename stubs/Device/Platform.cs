@@ -133,7 +133,9 @@ namespace calronor.Device
                     Interlocked.Increment(ref activeRequests);
                 else if (e.EventName == "RequestStop")
                 {
-                    Interlocked.Increment(ref answersAwaited);
+                    // An answer read on the main thread goes on there; one read elsewhere posts back.
+                    if (!OnMainThread)
+                        Interlocked.Increment(ref answersAwaited);
                     Interlocked.Decrement(ref activeRequests);
                     Wake();
                 }
