@@ -48,10 +48,10 @@ namespace calronor.Device
 
         public static void Post(Action action)
         {
-            // An HTTP answer posts from a pool thread: the request is now in the queue.
+            // An HTTP answer posts from a pool thread: once it is in the queue it is no longer awaited.
+            queue.Enqueue(action);
             int seen;
             while (!OnMainThread && (seen = Volatile.Read(ref answersAwaited)) > 0 && Interlocked.CompareExchange(ref answersAwaited, seen - 1, seen) != seen) { }
-            queue.Enqueue(action);
             Wake();
         }
 
