@@ -104,6 +104,8 @@ namespace calronor
         void Logout()
         {
             DataManager.CurrentUserAccount = null;
+            Settings.LastSendNotification = string.Empty;
+            Settings.LastRiskApprovalNotification = string.Empty;
             Navigation.PushAsync(new LoginPage());
         }
     }

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using calronor.Resx;
@@ -72,17 +73,23 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job04_SignOut_ForgetsTheAccountAndShowsTheLoginPage()
+        public void Job04_SignOut_ForgetsTheAccountAndItsNotifications_AndShowsTheLoginPage()
         {
             SignIn();
+            Phone.AdvanceTime(TimeSpan.FromSeconds(10));
             Tap($"label \"{AppResources.logout}\"");
 
             Assert.IsType<LoginPage>(Phone.CurrentPage);
             Assert.Null(DataManager.CurrentUserAccount);
             // Nobody is signed in, so the background checks neither run nor store anything.
+            int before = Phone.Notifications.Count;
             Phone.AdvanceTime(TimeSpan.FromSeconds(10));
-            Assert.Empty(Phone.Notifications);
-            Assert.Equal("", Settings.LastSendNotification + Settings.LastRiskApprovalNotification);
+            Assert.Equal(before, Phone.Notifications.Count);
+
+            // The next user's alerts are not compared with the admin's: the manager's board alert comes.
+            SignIn("manager");
+            Phone.AdvanceTime(TimeSpan.FromSeconds(10));
+            Assert.Contains("Hi, you have 1 new discussion notifications", Phone.Notifications.Skip(before).Select(n => n.Message));
         }
 
         static int ClosedPort()
