@@ -1,11 +1,13 @@
 /*
- * Calls the risk management web service at the address stored in Settings.WebServiceAddress.
+ * Calls the risk management web service at the address stored in Settings.WebServiceAddress,
+ * in the app's language (Accept-Language).
  * Every call hands its answer, as raw JSON, to a ResponseDelegate on the main thread; a failed
  * call passes isSuccess false and a message from the resources.
  */
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
@@ -43,6 +45,7 @@ namespace calronor
             try
             {
                 var request = new HttpRequestMessage(method, Settings.WebServiceAddress.TrimEnd('/') + "/" + path);
+                request.Headers.AcceptLanguage.Add(new StringWithQualityHeaderValue(AppUtils.GetLocale()));
                 if (json != null)
                     request.Content = new StringContent(json, Encoding.UTF8, "application/json");
                 using (var answer = await client.SendAsync(request))

@@ -50,7 +50,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job03_Language_IsStoredAndAppliedAtTheNextStart_WithMirroredLayoutsAndArabicNames()
+        public void Job03_Language_IsStoredAndAppliedAtTheNextStart_WithMirroredLayoutsAndArabicTextsAndNames()
         {
             Open(AppResources.language);
             Assert.True(Phone.Alert.IsActionSheet);
@@ -66,10 +66,19 @@ namespace calronor.Tests
             var home = Screen;
             Assert.IsType<HomePage>(Phone.CurrentPage);
             Assert.True(Find(home, $"label \"{AppResources.risk_register}\"") < Find(home, "ic_risks.png"), home);
+            // Texts of both resource files: AppResources.risk_register and RiskResources.RiskDashboard.
+            Shows(home, "label \"سجل المخاطر\"", "label \"لوحة معلومات المخاطر\"");
 
             var risks = Tap($"label \"{AppResources.risk_register}\"");
             Shows(risks, "label \"التخطيط والتطوير / مكتب الاستراتيجية\"");
             Assert.True(Find(risks, "Portal vendor delivers late") < Find(risks, "ic_red_circle.png"), risks);
+
+            // The web service answers in the app's language: a goal's name.
+            Run("back");
+            Tap($"label \"{AppResources.StrategicPlanning}\"");
+            Tap("ic_strategic_plan.png [tap]");
+            Tap("squareshape-128.png [tap]");
+            Shows(Tap("label \"المالي\""), "label \"خفض تكاليف التشغيل بنسبة 10%\"");
         }
 
         [Fact]

@@ -45,7 +45,7 @@ public partial class Store
     public object PlanSummary(Plan p)
     {
         var a = OfPlan(p);
-        return Figures(Obj(("SWOTAnalysisID", p.Id), ("Name", p.Name), ("FromYear", ThisYear + p.FromYear), ("ToYear", ThisYear + p.ToYear),
+        return Figures(Obj(("SWOTAnalysisID", p.Id), ("Name", L(p.Name, p.NameAr)), ("FromYear", ThisYear + p.FromYear), ("ToYear", ThisYear + p.ToYear),
             ("GoalsCount", a.Goals), ("ProjectsCount", a.Projects.Count), ("LevelConfiguration", p.Levels)), a);
     }
 
@@ -54,7 +54,7 @@ public partial class Store
         var a = OfInstance(x);
         int order = x.Parent == null ? 1 : 2;
         return (object)Figures(Obj(("SWOTAnalysisId", plan), ("SWOTAnalysisLastLevelInstanceID", x.Id), ("SWOTAnalysisLastLevelID", order),
-            ("LevelOrder", order), ("Name", x.Name), ("KPIsCount", a.Kpis.Count)), a);
+            ("LevelOrder", order), ("Name", L(x.Name, x.NameAr)), ("KPIsCount", a.Kpis.Count)), a);
     }).ToList();
 
     public List<object> Categories(int plan) => D.Categories.Where(c => c.Plan == plan).Select(c =>
@@ -72,7 +72,7 @@ public partial class Store
         {
             var a = OfGoal(g);
             return (object)Figures(Obj(("SWOTAnalysisId", g.Plan), ("SWOTAnalysisGoalId", g.Id), ("SWOTAnalysisGoalCategoryId", g.Category),
-                ("Name", g.Name), ("ProjectsCount", a.Projects.Count), ("KPIsCount", a.Kpis.Count)), a);
+                ("Name", L(g.Name, g.NameAr)), ("ProjectsCount", a.Projects.Count), ("KPIsCount", a.Kpis.Count)), a);
         }).ToList();
 
     public List<object> Projects(int goal) => D.Projects.Where(p => p.Goal == goal).Select(p =>
@@ -91,11 +91,11 @@ public partial class Store
     {
         (string Title, Agg Agg)? item = kind.ToLowerInvariant() switch
         {
-            "plan" => D.Plans.FirstOrDefault(p => p.Id == id) is Plan p ? (p.Name, OfPlan(p)) : null,
-            "theme" or "aim" => D.LevelInstances.FirstOrDefault(x => x.Id == id) is LevelInstance li ? (li.Name, OfInstance(li)) : null,
-            "category" => D.Categories.FirstOrDefault(c => c.Id == id) is Category c ? (c.En, OfCategory(c, plan > 0 ? plan : null)) : null,
-            "goal" => Goal(id) is Goal g ? (g.Name, OfGoal(g)) : null,
-            "project" => Project(id) is Project pr ? (pr.En, OfProject(pr)) : null,
+            "plan" => D.Plans.FirstOrDefault(p => p.Id == id) is Plan p ? (L(p.Name, p.NameAr), OfPlan(p)) : null,
+            "theme" or "aim" => D.LevelInstances.FirstOrDefault(x => x.Id == id) is LevelInstance li ? (L(li.Name, li.NameAr), OfInstance(li)) : null,
+            "category" => D.Categories.FirstOrDefault(c => c.Id == id) is Category c ? (L(c.En, c.Ar), OfCategory(c, plan > 0 ? plan : null)) : null,
+            "goal" => Goal(id) is Goal g ? (L(g.Name, g.NameAr), OfGoal(g)) : null,
+            "project" => Project(id) is Project pr ? (L(pr.En, pr.Ar), OfProject(pr)) : null,
             _ => null,
         };
         if (item is not var (title, a)) return null;
@@ -104,7 +104,7 @@ public partial class Store
             ("YearlyApprovedBudget", Approved(a, ThisYear)), ("YearlySpentBudget", Spent(a, ThisYear)),
             ("RiskScore", RiskScore(a)), ("RisksPerPriority", RisksPerPriority(OpenRisks(a))),
             ("KPIScore", KpiScore(a)),
-            ("KPIScorePerItem", a.Kpis.Select(k => (object)Chart(k.Name, k.Name, KpiTotals(k, null, null, null).Score, null, k.Id, true)).ToList()));
+            ("KPIScorePerItem", a.Kpis.Select(k => (object)Chart(k.Name, k.NameAr, KpiTotals(k, null, null, null).Score, null, k.Id, true)).ToList()));
     }
 
     /// <summary>PlanDashboards/{Themes|Aims|Categories|Goals}/{SPI|Budget|RiskScore|KPIScore} for the plan covering the year.</summary>
@@ -134,7 +134,7 @@ public partial class Store
         };
     }
 
-    public object KpiView(Kpi k) => Obj(("KPIID", k.Id), ("Name", k.Name), ("KPIAggregationMethodID", k.Aggregation), ("KPICalculationFrequencyTypeID", k.Frequency));
+    public object KpiView(Kpi k) => Obj(("KPIID", k.Id), ("Name", L(k.Name, k.NameAr)), ("KPIAggregationMethodID", k.Aggregation), ("KPICalculationFrequencyTypeID", k.Frequency));
 
     DateTime Step(Kpi k, DateTime d, int n) => k.Frequency switch
     {
@@ -172,21 +172,23 @@ public partial class Store
         var t = D.Thresholds;
         var list = new List<(int, string)>();
         void Add(int type, string name, decimal a, decimal b) =>
-            list.Add((type, string.Format(Inv, Find(D.AlertTexts, type)?.En ?? "{0}", name, Num(a), Num(b))));
+            list.Add((type, string.Format(Inv, Find(D.AlertTexts, type) is Named text ? L(text.En, text.Ar) : "{0}", name, Num(a), Num(b))));
         foreach (var g in D.Goals)
         {
             var a = OfGoal(g);
-            if (a.Actual < a.Planned) Add(1, g.Name, a.Actual, a.Planned);
-            if (a.Kpis.Count > 0 && KpiScore(a) < t.KpiScore) Add(3, g.Name, KpiScore(a), t.KpiScore);
-            if (RiskScore(a) > t.RiskScore) Add(6, g.Name, RiskScore(a), t.RiskScore);
-            if (Spent(a) > Approved(a)) Add(7, g.Name, Spent(a), Approved(a));
+            var name = L(g.Name, g.NameAr);
+            if (a.Actual < a.Planned) Add(1, name, a.Actual, a.Planned);
+            if (a.Kpis.Count > 0 && KpiScore(a) < t.KpiScore) Add(3, name, KpiScore(a), t.KpiScore);
+            if (RiskScore(a) > t.RiskScore) Add(6, name, RiskScore(a), t.RiskScore);
+            if (Spent(a) > Approved(a)) Add(7, name, Spent(a), Approved(a));
         }
         foreach (var p in D.Projects)
         {
             var a = OfProject(p);
-            if (a.Actual < a.Planned) Add(2, p.En, a.Actual, a.Planned);
-            if (Spent(a) > Approved(a)) Add(4, p.En, Spent(a), Approved(a));
-            if (RiskScore(a) > t.RiskScore) Add(5, p.En, RiskScore(a), t.RiskScore);
+            var name = L(p.En, p.Ar);
+            if (a.Actual < a.Planned) Add(2, name, a.Actual, a.Planned);
+            if (Spent(a) > Approved(a)) Add(4, name, Spent(a), Approved(a));
+            if (RiskScore(a) > t.RiskScore) Add(5, name, RiskScore(a), t.RiskScore);
         }
         return list.OrderBy(x => x.Item1).ToList();
     }

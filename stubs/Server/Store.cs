@@ -48,6 +48,7 @@ public class Kpi
     public int Id { get; set; }
     public int Goal { get; set; }
     public string Name { get; set; } = "";
+    public string NameAr { get; set; } = "";
     /// <summary>1 sum, 2 average, 3 last reading.</summary>
     public int Aggregation { get; set; }
     /// <summary>KPICalculationFrequencyTypesEnum: 1 daily .. 6 yearly.</summary>
@@ -174,6 +175,10 @@ public class Data
 public partial class Store
 {
     public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    /// <summary>Whether the request asked for Arabic (Accept-Language).</summary>
+    public static readonly AsyncLocal<bool> Arabic = new();
+    /// <summary>A field sent with one name only, in the request's language.</summary>
+    public static string L(string en, string ar) => Arabic.Value ? ar : en;
     public const string Day = "dd-MM-yyyy";
 
     public Data D { get; }

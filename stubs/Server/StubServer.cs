@@ -25,6 +25,13 @@ public static class StubServer
             o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping;
         });
         var app = builder.Build();
+        // The answers' single-name fields follow the language the app asks for.
+        app.Use((context, next) =>
+        {
+            var language = context.Request.GetTypedHeaders().AcceptLanguage.OrderByDescending(l => l.Quality ?? 1).FirstOrDefault();
+            Store.Arabic.Value = language?.Value.Value?.StartsWith("ar", StringComparison.OrdinalIgnoreCase) == true;
+            return next(context);
+        });
 
         var files = Path.Combine(Path.GetDirectoryName(dataPath)!, "PlanFiles");
         if (Directory.Exists(files))
