@@ -94,6 +94,7 @@ namespace calronor.Tests
             int before = Phone.Notifications.Count;
             Phone.AdvanceTime(TimeSpan.FromSeconds(10));
             Assert.Equal(before, Phone.Notifications.Count);
+            Assert.Equal("", Settings.LastSendNotification + Settings.LastRiskApprovalNotification);
 
             // The next user's alerts are not compared with the admin's: the manager's board alert comes.
             SignIn("manager");
