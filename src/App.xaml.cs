@@ -2,10 +2,10 @@
  * Every ten seconds, while an account is signed in, the app asks the web service for
  * discussion-board alerts and risk work actions. It compares each response with the last raw
  * response kept in Settings and raises a local notification with the count of unseen items. Each
- * check returns early when the response matches the stored one, and otherwise stores the new
- * response for the next tick to compare against. The two checks read and write separate Settings
- * keys, so they don't depend on each other. The constants pair each notification category with its
- * extra key and ID for the click handling.
+ * check returns early when the call failed or the response matches the stored one, and otherwise
+ * stores the new response for the next tick to compare against. The two checks read and write
+ * separate Settings keys, so they don't depend on each other. The constants pair each notification
+ * category with its extra key and ID for the click handling.
  */
 using System;
 using System.Collections.Generic;
@@ -117,8 +117,8 @@ namespace calronor
             //Call webservice to check data
             Webservices.GetWorkActions((bool isSuccess, bool isCachedData, string response) =>
             {
-                //If the results are the same as the stored data, do not send a new notification
-                if (!string.IsNullOrEmpty(Settings.LastRiskApprovalNotification) && Settings.LastRiskApprovalNotification == response)
+                //If the call failed or the results are the same as the stored data, do not send a new notification
+                if (!isSuccess || (!string.IsNullOrEmpty(Settings.LastRiskApprovalNotification) && Settings.LastRiskApprovalNotification == response))
                     return;
 
                 //deserialize downloaded data
@@ -201,8 +201,8 @@ namespace calronor
             //Call webservice to check data
             Webservices.GetDBoardNotification((bool isSuccess, bool isCachedData, string response) =>
             {
-                //If the results are the same as the stored data, do not send a new notification
-                if (!string.IsNullOrEmpty(Settings.LastSendNotification) && Settings.LastSendNotification == response)
+                //If the call failed or the results are the same as the stored data, do not send a new notification
+                if (!isSuccess || (!string.IsNullOrEmpty(Settings.LastSendNotification) && Settings.LastSendNotification == response))
                     return;
 
                 //deserialize downloaded data

@@ -47,6 +47,14 @@ namespace calronor.Tests
             // Nothing new: nothing raised.
             Assert.Empty(Tick());
 
+            // A tick whose calls fail raises nothing and keeps the stored answers to compare with.
+            var stored = (Settings.LastSendNotification, Settings.LastRiskApprovalNotification);
+            Settings.WebServiceAddress = Address + "/down";
+            Assert.Empty(Tick());
+            Assert.Equal(stored, (Settings.LastSendNotification, Settings.LastRiskApprovalNotification));
+            Settings.WebServiceAddress = Address + "/api";
+            Assert.Empty(Tick());
+
             var screen = Run("open " + App.EXTRA_IS_DISCUSSION_BOARD_NOTIFICATION);
             Assert.IsType<SearchDiscussionBoardPage>(Phone.CurrentPage);
             Shows(screen, "switch on", "list (3 rows)", "label \"Portal launch readiness\"", "label \"Vendor delay on the portal\"", "label \"Telecom backup link\"");
