@@ -1,5 +1,6 @@
 using Plugin.Settings;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -64,7 +65,9 @@ namespace calronor
             {
                 EText text = AppUtils.fromJson<EText>(response);
                 Settings.HasShowAllForRisks = bool.Parse(text.Text);
-                this.Navigation.PopAsync();
+                // The five answers come in any order; only the first one pops the login page.
+                if (this.Navigation.NavigationStack.LastOrDefault() == this)
+                    this.Navigation.PopAsync();
             }
             else
             {
@@ -78,7 +81,8 @@ namespace calronor
             {
                 EText text = AppUtils.fromJson<EText>(response);
                 Settings.HasStrategicRiskDashboard = bool.Parse(text.Text);
-                this.Navigation.PopAsync();
+                if (this.Navigation.NavigationStack.LastOrDefault() == this)
+                    this.Navigation.PopAsync();
             }
             else
             {
@@ -92,7 +96,8 @@ namespace calronor
             {
                 EText text = AppUtils.fromJson<EText>(response);
                 Settings.HasRiskManagerDashboard = bool.Parse(text.Text);
-                this.Navigation.PopAsync();
+                if (this.Navigation.NavigationStack.LastOrDefault() == this)
+                    this.Navigation.PopAsync();
             }
             else
             {
@@ -106,7 +111,8 @@ namespace calronor
             {
                 EText text = AppUtils.fromJson<EText>(response);
                 Settings.HasSectorManagerDashboard = bool.Parse(text.Text);
-                this.Navigation.PopAsync();
+                if (this.Navigation.NavigationStack.LastOrDefault() == this)
+                    this.Navigation.PopAsync();
             }
             else
             {
@@ -120,7 +126,8 @@ namespace calronor
             {
                 EText text = AppUtils.fromJson<EText>(response);
                 Settings.HasProjectManagerDashboard = bool.Parse(text.Text);
-                this.Navigation.PopAsync();
+                if (this.Navigation.NavigationStack.LastOrDefault() == this)
+                    this.Navigation.PopAsync();
             }
             else
             {
