@@ -38,7 +38,7 @@ namespace calronor
 		{
 			Status = DiscussionBoardStatusEnum.OPEN;
 			CreatedBy = createdBy;
-			TargetDate = null;
+			TargetDate = targetDate;
 			Subject = subject;
 			Description = description;
 			IsPublic = isPublic;
