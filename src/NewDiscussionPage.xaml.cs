@@ -84,6 +84,8 @@ namespace calronor
 				if (riskId > 0) {					
 					Webservices.getRelatedUserAccounts (riskId, new Webservices.ResponseDelegate (
 						(bool isSuccess, bool isCachedData, string response) => {							
+							if (!isSuccess)
+								return;
 							var userAccounts = AppUtils.fromJson<List<UserAccount>> (response);
 							foreach (var user in userAccounts) {			
 								selectUserByUserID (user.UserAccountId);
