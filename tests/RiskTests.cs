@@ -73,6 +73,13 @@ namespace calronor.Tests
             screen = SearchRequests();
             Shows(screen, "list (2 rows)");
 
+            // A search that fails shows the error and leaves the list and the page as they were.
+            Settings.WebServiceAddress = Address + "/down";
+            Tap($"label \"{AppResources.search}\"");
+            Answer(AppResources.wrong_endpoint);
+            Settings.WebServiceAddress = Address + "/api";
+            Shows(Screen, "list (2 rows)");
+
             Do("pick", $"picker \"{Risk("RequestType")}\"", "Editing request");
             screen = SearchRequests();
             Shows(screen, "list (1 row)", RiskName("Portal vendor delivers late"));
@@ -188,6 +195,11 @@ namespace calronor.Tests
             Shows(screen, $"label \"{AppResources.closing_details}: All records verified after the third migration run\"");
             Shows(screen, $"label \"{AppResources.risk_closed_at}: ");
             Hides(screen, "label \"Approve\"");
+
+            // Each plan shows its own failure reason.
+            screen = Tap($"label \"{AppResources.contingency_plan}\"");
+            Shows(screen, $"label \"{AppResources.plan_execution_failure_reason}: Not enough reviewers\"");
+            Hides(screen, "Too many format variants");
 
             Tap($"label \"{AppResources.fallback_plan}\"");
             screen = Tap(AppResources.current_fallback_response_plan_file);

@@ -153,14 +153,21 @@ namespace calronor.Pages.RiskManagement
         /// <param name="response"></param>
         private void HandleSearchResponseDelegate(bool isSuccess, bool isCachedData, string response)
         {
-            approvalRequestList.Clear();
-            var res = AppUtils.fromJson<List<EVW_RISK_APPROVAL_REQUESTS_LIST>>(response);
-            foreach (var item in res)
+            if (isSuccess)
             {
-                approvalRequestList.Add(item);
+                approvalRequestList.Clear();
+                var res = AppUtils.fromJson<List<EVW_RISK_APPROVAL_REQUESTS_LIST>>(response);
+                foreach (var item in res)
+                {
+                    approvalRequestList.Add(item);
+                }
+                // toggle empty message
+                ToggleEmptyMessage(approvalRequestList.Count == 0);
             }
-            // toggle empty message
-            ToggleEmptyMessage(approvalRequestList.Count == 0);
+            else
+            {
+                DisplayAlert(Resx.AppResources.error, response, Resx.AppResources.okay);
+            }
 
             // disable busy indicator
             IsBusy = false;
@@ -256,6 +263,10 @@ namespace calronor.Pages.RiskManagement
         /// <param name="response"></param>
         private void HandleRiskApprovalFilterPrevResponseDelegate(bool isSuccess, bool isCachedData, string response)
         {
+            // disable busy indicator (the search below sets it again until its answer comes)
+            IsBusy = false;
+            IsEnabled = true;
+
             if (isSuccess)
             {
                 var approvalFilterTypeItems = AppUtils.fromJson<List<int>>(response);
@@ -321,10 +332,6 @@ namespace calronor.Pages.RiskManagement
                     FilterTypePicker.SelectedIndex = 0;
                 }
             }
-
-            // disable busy indicator
-            IsBusy = false;
-            IsEnabled = true;
         }
         /// <summary>
         /// Toggle no records message
