@@ -49,7 +49,15 @@ namespace calronor.Tests
         [Fact]
         public void Job20_PlanDetails_ByLevelsDownToProjects_AndByScorecardCategories()
         {
+            // While the web service fails, the plan's page stays usable.
+            SignIn();
+            Settings.WebServiceAddress = Address + "/down";
             var screen = PlanDetails("flow_chart-128");
+            Hides(screen, "(disabled)");
+            Run("back");
+            Settings.WebServiceAddress = Address + "/api";
+
+            screen = Tap("flow_chart-128.png [tap]");
             Assert.IsType<CurrentStrategicPlanDetails>(Phone.CurrentPage);
             Figures(Row(screen, $"{AppResources.strategic_plan} : Corporate Strategic Plan"),
                 "50.94", "53.75", "5.2", "1,523,000", "3,100,000", "8.62", AppResources.Themes);
@@ -60,7 +68,8 @@ namespace calronor.Tests
             Shows(screen, $"label \"{AppResources.Theme} : Service Excellence\"", $"label \"{AppResources.Aims}\"", "list (2 rows)");
             Figures(Row(screen, "Customer satisfaction"), "70", "80", "4.8", "350,000", "400,000", "9.4");
 
-            screen = Tap("label \"Digital services\"");
+            // The list icon opens the child items as the row does.
+            screen = Tap("ic_list_128.png [tap]", "label \"Digital services\"");
             Shows(screen, $"label \"{AppResources.Aim} : Digital services\"", $"label \"{AppResources.goals}\"", "list (2 rows)");
             Figures(Row(screen, "Build staff digital skills"), "100", "100", "0.8", "213,000", "200,000", "8.98");
 
@@ -69,6 +78,10 @@ namespace calronor.Tests
             // A project has no KPI score.
             Figures(Row(screen, "Online portal"), "55", "65", "7", "630,000", "1,000,000");
             Figures(Row(screen, "Mobile application"), "40", "35", "3.6", "120,000", "500,000");
+            // A project has no child items: neither its row nor a list icon opens a page.
+            Hides(Row(screen, "Online portal"), "ic_list_128.png");
+            screen = Tap("label \"Online portal\"");
+            Shows(screen, $"label \"{AppResources.Goal} : Launch the online services portal\"");
 
             for (int i = 0; i < 4; i++)
                 Run("back");

@@ -37,7 +37,8 @@ namespace calronor.Pages.StrategicPlanning
         private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var item = ((ListView)sender).SelectedItem as StrategicPlanItemDetail;
-            if (item != null)
+            // a project has no child items to show
+            if (item != null && item.ItemType != StrategicPlanItemTypeEnum.Project)
             {
                 var planItemDetail = new CurrentStrategicPlanDetails();
                 planItemDetail.ParentItem = item;
@@ -157,8 +158,12 @@ namespace calronor.Pages.StrategicPlanning
                             lblChildItemName.Text = calronor.Resx.AppResources.categories;
                         }
                     }
+                    // the child items' answer ends the loading
+                    return;
                 }
             }
+            IsEnabled = true;
+            IsBusy = false;
         }
 
         private ObservableCollection<StrategicPlanItemDetail> GetStrategicGoals(int strategicPlanID, int? goalCategoryId = null, int? levelInstanceId = null)

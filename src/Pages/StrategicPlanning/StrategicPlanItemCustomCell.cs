@@ -105,11 +105,13 @@ namespace calronor.Pages.StrategicPlanning
 
             if (DataManager.IsArabic)
             {
+                topMenuLayout.Children.Add(showChildItemsImage);
                 topMenuLayout.Children.Add(showDashboardImage);
             }
             else
             {
                 topMenuLayout.Children.Add(showDashboardImage);
+                topMenuLayout.Children.Add(showChildItemsImage);
             }
 
 
