@@ -38,9 +38,13 @@ namespace calronor
         private string FromDate = "-";
         /// <summary>
         /// Read by TimerCallBack; OnDisappearing clears it, which ends the ten-second poll at its
-        /// next tick.
+        /// next tick, and OnAppearing sets it again.
         /// </summary>
         private bool IsTimerRunning = true;
+        /// <summary>
+        /// Counts the polls that OnAppearing started; one from an earlier visit ends at its next tick.
+        /// </summary>
+        private int TimerCount;
 
         /// <summary>
         /// Author id to colour; an author keeps the first colour assigned, even when later fetches
@@ -163,8 +167,10 @@ namespace calronor
             DataManager.CurrentlyOpenedDiscussionBoard = DiscussionBoardID;
 
             // The callback returns IsTimerRunning, so the timer repeats every ten seconds until
-            // that flag is false.
-            Device.StartTimer(TimeSpan.FromSeconds(10), TimerCallBack);
+            // that flag is false or a later visit started its own timer.
+            IsTimerRunning = true;
+            int timer = ++TimerCount;
+            Device.StartTimer(TimeSpan.FromSeconds(10), () => timer == TimerCount && TimerCallBack());
         }
 
         protected override void OnDisappearing()

@@ -113,6 +113,7 @@ namespace calronor {
 				if ( isSuccess ) {
 					OnSearchResponse ( response, true );
 				} else {
+					ToggleLoading ( false );
 					DisplayAlert ( Resx.AppResources.error, response, Resx.AppResources.okay );
 				}
 			} );
@@ -127,6 +128,7 @@ namespace calronor {
 				if ( isSuccess ) {
 					OnSearchResponse ( response, false );
 				} else {
+					ToggleLoading ( false );
 					DisplayAlert ( Resx.AppResources.error, response, Resx.AppResources.okay );
 				}
 			} );
@@ -213,6 +215,7 @@ namespace calronor {
 
 				FilterList ();
 			} else {
+				if (isNewSearch) { PagingContainer.IsVisible = false; }
 				ToggleEmptyMessage ( true );
 			}
 		}

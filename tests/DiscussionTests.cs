@@ -147,6 +147,14 @@ namespace calronor.Tests
             Assert.Equal("Load test report attached", Comments(screen).Last());
             Matches(screen, "label \"Lina Nasser\"\\s+\\d+\\.\\s+label \"[^\"]+\"\\s+\\d+\\.\\s+label \"Load test report attached\"");
             Assert.Equal(new[] { "send.wav" }, Phone.SoundsPlayed);
+
+            // Back from a notification's page, the board is polled again, once.
+            Run("open " + App.EXTRA_IS_DISCUSSION_BOARD_NOTIFICATION);
+            Run("back");
+            Comment(1, 3, "Slides are shared");
+            Phone.AdvanceTime(TimeSpan.FromSeconds(10));
+            Assert.Equal(new[] { "Load test report attached", "Slides are shared" }, Comments(Screen).TakeLast(2));
+            Assert.Equal(10, Comments(Screen).Length);
         }
 
         [Fact]
@@ -162,13 +170,21 @@ namespace calronor.Tests
             screen = Search();
             Shows(screen, "label \"1/2\"", $"{Prev} (disabled)", "list (8 rows)");
 
+            // A new search or a page change that fails shows the error, and the page can search again.
+            Settings.WebServiceAddress = Address + "/down";
+            Do("search", "search bar");
+            Answer(AppResources.wrong_endpoint);
+            Tap(Next);
+            Answer(AppResources.wrong_endpoint);
+            Settings.WebServiceAddress = Address + "/api";
+
+            screen = Search("no such subject");
+            Hides(screen, "list (", Next, "label \"1/2\"");
+            Shows(screen, $"label \"{AppResources.no_items_found}\"");
+
             screen = Search("drill");
             Shows(screen, "list (1 row)");
             Hides(screen, Next);
-
-            screen = Search("no such subject");
-            Hides(screen, "list (");
-            Shows(screen, $"label \"{AppResources.no_items_found}\"");
         }
 
         [Fact]
