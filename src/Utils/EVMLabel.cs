@@ -19,7 +19,7 @@ namespace calronor.Utils
                         Font = Font.SystemFontOfSize(NamedSize.Small);
                         break;
                     case FontSizeEnum.MEDIUM:
-                        Font = Font.SystemFontOfSize(NamedSize.Large);
+                        Font = Font.SystemFontOfSize(NamedSize.Medium);
                         break;
                     case FontSizeEnum.LARRGE:
                         Font = Font.SystemFontOfSize(NamedSize.Large);
