@@ -215,7 +215,9 @@ namespace calronor {
 
 				FilterList ();
 			} else {
-				if (isNewSearch) { PagingContainer.IsVisible = false; }
+				if (isNewSearch) {
+					PagingContainer.IsVisible = false;
+				}
 				ToggleEmptyMessage ( true );
 			}
 		}
