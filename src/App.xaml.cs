@@ -240,7 +240,7 @@ namespace calronor
                             if (DataManager.CurrentlyOpenedDiscussionBoard.Value > 0)
                             {
                                 //And the notification is about that discussion board
-                                if(d.DiscussionBoardNotificationTypeID == 2) { 
+                                if(d.DiscussionBoardNotificationTypeID == (int)DiscussionBoardNotificationTypeEnum.NEW_PART) { 
                                     // Only entries with type ID 2 are compared with the open
                                     // board's ID. The continue skips the saved-data check, so the
                                     // same count is never taken away twice.

@@ -28,9 +28,9 @@ namespace calronor
 			this.riskId = riskId;
 
 			if (riskId > 0) {
-				financialEntityTypeId = 6;
+				financialEntityTypeId = (int)FinancialEntityTypesEnum.Risk;
 			} else {
-				financialEntityTypeId = 4;
+				financialEntityTypeId = (int)FinancialEntityTypesEnum.Plan;
 			}
 
 			var labelTapGestureRecognizer = new TapGestureRecognizer();

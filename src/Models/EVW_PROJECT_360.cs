@@ -116,15 +116,15 @@ namespace calronor.Models
         {
             get
             {
-                if (int.Parse(this.RiskRankID) == 2)
+                if (int.Parse(this.RiskRankID) == (int)RiskRankEnum.EXTREME_RISK)
                     return "ic_red_circle";
-                else if(int.Parse(this.RiskRankID) == 3)
+                else if(int.Parse(this.RiskRankID) == (int)RiskRankEnum.HIGH_RISK)
                     return "ic_orange_circle";
-                else if(int.Parse(this.RiskRankID) == 4)
+                else if(int.Parse(this.RiskRankID) == (int)RiskRankEnum.MODERATE_RISK)
                     return "ic_yellow_circle";
-                else if(int.Parse(this.RiskRankID) == 5)
+                else if(int.Parse(this.RiskRankID) == (int)RiskRankEnum.LOW_RISK)
                     return "ic_green_circle";
-                else if(int.Parse(this.RiskRankID) == 6)
+                else if(int.Parse(this.RiskRankID) == (int)RiskRankEnum.TRIVIAL_RISK)
                     return "ic_green_circle";
                 else
                     return "ic_green_circle";

@@ -97,7 +97,7 @@ namespace calronor.Pages.HomePages
                 var page = new RiskManagement.RiskList();
                 var risksearchparm = new RiskReportsSearchParam();
                 risksearchparm.CurrentUserAccountID = DataManager.CurrentUserAccount.UserAccountId;
-                risksearchparm.RiskStatusID = 1;
+                risksearchparm.RiskStatusID = (int)RiskStatusEnum.OPEN;
                 // Formats the date one month from now as day-month-year. The fixed en-US culture
                 // keeps the output the same whatever the device locale is.
                 risksearchparm.TargetDate = DateTime.Now.AddMonths(1).ToString("dd-MM-yyyy", new System.Globalization.CultureInfo("en-US"));

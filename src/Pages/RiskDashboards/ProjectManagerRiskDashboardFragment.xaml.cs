@@ -22,7 +22,7 @@ namespace calronor.Pages.RiskDashboards
             {
                 CurrentUserAccountID = userAccountId,
                 ProjectManagerUserAccountID = userAccountId,
-                RiskStatusID = 1
+                RiskStatusID = (int)RiskStatusEnum.OPEN
             };
 
             Webservices.getRiskPerProjectDashboard(param, new Webservices.ResponseDelegate((isSuccess, isCachedData, response) =>

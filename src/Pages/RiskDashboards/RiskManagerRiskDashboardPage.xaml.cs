@@ -41,7 +41,7 @@ namespace calronor.Pages.RiskDashboards
             {
                 ShowAll = true,
                 CurrentUserAccountID = userAccountId,
-                RiskStatusID = 1
+                RiskStatusID = (int)RiskStatusEnum.OPEN
             };
 
             Webservices.getRiskPerRiskScoreDashboard(param, new Webservices.ResponseDelegate((isSuccess, isCachedData, response) =>

@@ -40,7 +40,7 @@ namespace calronor.Pages.RiskDashboards
             {
                 SectorID = DataManager.CurrentUserAccount.SectorID,
                 ShowAll = true,
-                RiskStatusID = 1
+                RiskStatusID = (int)RiskStatusEnum.OPEN
             };
 
             Webservices.getRiskPerProjectDashboard(param, new Webservices.ResponseDelegate((isSuccess, isCachedData, response) =>

@@ -44,7 +44,7 @@ namespace calronor.Pages.RiskDashboards
 			{
 				ShowAll = true,
 				CurrentUserAccountID = CurrentUserAccountID,
-				RiskStatusID = 1
+				RiskStatusID = (int)RiskStatusEnum.OPEN
 			} , (isSuccess, isCachedData, response) =>
 			{
 				if (isSuccess)
@@ -56,7 +56,7 @@ namespace calronor.Pages.RiskDashboards
 			{
 				ShowAll = true,
 				CurrentUserAccountID = CurrentUserAccountID,
-				RiskStatusID = 1
+				RiskStatusID = (int)RiskStatusEnum.OPEN
 			} , (isSuccess, isCachedData, response) =>
 			{
 				if (isSuccess)
@@ -68,7 +68,7 @@ namespace calronor.Pages.RiskDashboards
 			{
 				ShowAll = true,
 				CurrentUserAccountID = CurrentUserAccountID,
-				RiskStatusID = 1
+				RiskStatusID = (int)RiskStatusEnum.OPEN
 			} , (isSuccess, isCachedData, response) =>
 			{
 				if (isSuccess)
@@ -86,7 +86,7 @@ namespace calronor.Pages.RiskDashboards
 			{
 				ShowAll = true,
 				CurrentUserAccountID = CurrentUserAccountID,
-				RiskStatusID = 1
+				RiskStatusID = (int)RiskStatusEnum.OPEN
 			} , (isSuccess, isCachedData, response) =>
 			{
 				if (isSuccess)
