@@ -86,8 +86,8 @@ namespace calronor
             var checkedImage = new Image
             {
                 Source = ImageSource.FromResource("calronor.Resources.ic_checked.png"),
-                WidthRequest = Settings.CurrentScreenSize == 2 ? 20 : 10,
-                HeightRequest = Settings.CurrentScreenSize == 2 ? 20 : 10,
+                WidthRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 20 : 10,
+                HeightRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 20 : 10,
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = DataManager.IsArabic ? LayoutOptions.StartAndExpand : LayoutOptions.End
             };
@@ -118,8 +118,8 @@ namespace calronor
             var concludeImage = new Image
             {
                 Source = ImageSource.FromResource("calronor.Resources.ic_conclude.png"),
-                WidthRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
-                HeightRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
+                WidthRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
+                HeightRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = DataManager.IsArabic ? LayoutOptions.Start : LayoutOptions.End
             };
@@ -128,8 +128,8 @@ namespace calronor
             var listImage = new Image
             {
                 Source = ImageSource.FromResource("calronor.Resources.ic_list.png"),
-                WidthRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
-                HeightRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
+                WidthRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
+                HeightRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = DataManager.IsArabic ? LayoutOptions.Start : LayoutOptions.End
             };
@@ -137,8 +137,8 @@ namespace calronor
             var editImage = new Image
             {
                 Source = ImageSource.FromResource("calronor.Resources.ic_edit_24.png"),
-                WidthRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
-                HeightRequest = Settings.CurrentScreenSize == 2 ? 32 : 25,
+                WidthRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
+                HeightRequest = Settings.CurrentScreenSize == Settings.ScreenSize.largeWidth ? 32 : 25,
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = DataManager.IsArabic ? LayoutOptions.Start : LayoutOptions.End
             };

@@ -147,7 +147,7 @@ namespace calronor
                 if (comments.Count > 0)
                 {
                     PopulateColors(comments);
-                    SetShowMore(comments.Count >= 5);
+                    SetShowMore(comments.Count >= Constants.PARTICIPANT_PAGE_SIZE);
                     PrepareListView(comments);
 
                     Device.StartTimer(TimeSpan.FromSeconds(1), ScrollToBottom);
@@ -384,7 +384,7 @@ namespace calronor
 
                         // Runs before inserting, so startIndex reflects whether the placeholder
                         // survived a page shorter than five.
-                        SetShowMore(comments.Count >= 5);
+                        SetShowMore(comments.Count >= Constants.PARTICIPANT_PAGE_SIZE);
 
                         if (comments.Count > 0)
                         {

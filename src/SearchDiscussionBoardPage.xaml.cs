@@ -109,7 +109,7 @@ namespace calronor {
 			pageIndex = 0;
 			savedUnreadOnly = UnreadOnlySwitch.IsToggled;
 			savedSearchText = MySearchBar.Text;
-			Webservices.getSearchDiscussionBoardResultsByPost ( RiskId, FinancialEntityTypeId, savedSearchText, savedUnreadOnly, true, 8, pageIndex, delegate ( bool isSuccess, bool isCachedData, string response ) {
+			Webservices.getSearchDiscussionBoardResultsByPost ( RiskId, FinancialEntityTypeId, savedSearchText, savedUnreadOnly, true, Constants.DISCUSSION_BOARD_PAGE_SIZE, pageIndex, delegate ( bool isSuccess, bool isCachedData, string response ) {
 				if ( isSuccess ) {
 					OnSearchResponse ( response, true );
 				} else {
@@ -124,7 +124,7 @@ namespace calronor {
 			if ( mActivityIndicator.IsRunning ) {
 				return;
 			}
-			Webservices.getSearchDiscussionBoardResultsByPost ( RiskId, FinancialEntityTypeId, savedSearchText, savedUnreadOnly, false, 8, pageIndex, delegate ( bool isSuccess, bool isCachedData, string response ) {
+			Webservices.getSearchDiscussionBoardResultsByPost ( RiskId, FinancialEntityTypeId, savedSearchText, savedUnreadOnly, false, Constants.DISCUSSION_BOARD_PAGE_SIZE, pageIndex, delegate ( bool isSuccess, bool isCachedData, string response ) {
 				if ( isSuccess ) {
 					OnSearchResponse ( response, false );
 				} else {
@@ -140,7 +140,7 @@ namespace calronor {
 			pageIndex++;
 			MakeRequest ();
 
-			if (pageIndex >= ( totalCount - 1 ) / 8) {
+			if (pageIndex >= ( totalCount - 1 ) / Constants.DISCUSSION_BOARD_PAGE_SIZE) {
 				PagingNextButton.IsEnabled = false;
 			}
 			PagingPrevButton.IsEnabled = true;
@@ -200,7 +200,7 @@ namespace calronor {
 
 			if ( resultContainer.Result.Count > 0 ) {
 
-				int totalPages = ( int ) Math.Ceiling ( totalCount / 8.0);
+				int totalPages = ( int ) Math.Ceiling ( ( double ) totalCount / Constants.DISCUSSION_BOARD_PAGE_SIZE);
 				if (totalPages > 1) {
 					PagingContainer.IsVisible = true;
 					if (isNewSearch) {

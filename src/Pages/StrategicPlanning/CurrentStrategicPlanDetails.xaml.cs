@@ -54,8 +54,8 @@ namespace calronor.Pages.StrategicPlanning
             {
                 lblParentItemActualProgress.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(ParentItem.ActualProgress, 2).ToString()));
                 lblParentItemPlannedProgress.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(ParentItem.PlannedProgress, 2).ToString()));
-                lblParentItemSpentBudget.Text = (StrategicPlanItemCustomCell.DefaultText(ParentItem.SpentBudget.ToString("#,0")));
-                lblParentItemTotalBudget.Text = (StrategicPlanItemCustomCell.DefaultText(ParentItem.TotalBudget.ToString("#,0")));
+                lblParentItemSpentBudget.Text = (StrategicPlanItemCustomCell.DefaultText(ParentItem.SpentBudget.ToString(Constants.NumberWithZeroDecimalsFormat)));
+                lblParentItemTotalBudget.Text = (StrategicPlanItemCustomCell.DefaultText(ParentItem.TotalBudget.ToString(Constants.NumberWithZeroDecimalsFormat)));
                 lblParentItemRiskScore.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(ParentItem.RiskScore, 2).ToString()));
                 lblParentItemKPIScore.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(ParentItem.KPIScore, 2).ToString()));
                 switch (ParentItem.ItemType)
@@ -126,8 +126,8 @@ namespace calronor.Pages.StrategicPlanning
                 {
                     lblParentItemActualProgress.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(parentData.ActualProgress, 2).ToString()));
                     lblParentItemPlannedProgress.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(parentData.PlannedProgress, 2).ToString()));
-                    lblParentItemSpentBudget.Text = (StrategicPlanItemCustomCell.DefaultText(parentData.SpentBudget.ToString("#,0")));
-                    lblParentItemTotalBudget.Text = (StrategicPlanItemCustomCell.DefaultText(parentData.ApprovedBudget.ToString("#,0")));
+                    lblParentItemSpentBudget.Text = (StrategicPlanItemCustomCell.DefaultText(parentData.SpentBudget.ToString(Constants.NumberWithZeroDecimalsFormat)));
+                    lblParentItemTotalBudget.Text = (StrategicPlanItemCustomCell.DefaultText(parentData.ApprovedBudget.ToString(Constants.NumberWithZeroDecimalsFormat)));
                     lblParentItemRiskScore.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(parentData.RiskScore, 2).ToString()));
                     lblParentItemKPIScore.Text = (StrategicPlanItemCustomCell.DefaultText(Math.Round(parentData.KPIScore, 2).ToString()));
                     lblParentItemName.Text = calronor.Resx.AppResources.strategic_plan + " : " + parentData.Name;

@@ -135,7 +135,7 @@ namespace calronor.Pages.StrategicPlanning
             // ExplodeIndex 0 pulls out the spent slice. The legend shows each value formatted as
             // "#,0", so 70000 appears as 70,000. Both budget charts share this one customization
             // object.
-            PieChartCustomization budgetPieChartCustomization = new PieChartCustomization() { LegendDockType = LegendPlacement.Right, AddValueToLegendKey = true, ExplodeIndex = 0,HideLegend=false,ValueFormatInLegend="#,0" };
+            PieChartCustomization budgetPieChartCustomization = new PieChartCustomization() { LegendDockType = LegendPlacement.Right, AddValueToLegendKey = true, ExplodeIndex = 0,HideLegend=false,ValueFormatInLegend=Constants.NumberWithZeroDecimalsFormat };
             AppUtils.PerformLoadPieChart(totalBudgetStackLayout, AppResources.TotalBudget, totalBudgetData, budgetColor, budgetPieChartCustomization);
             AppUtils.PerformLoadPieChart(currentYearBudgetStackLayout, AppResources.CurrentYearBudget, currentYearBudgetData, budgetColor, budgetPieChartCustomization);
             // The risk pie passes null for its colours, so colour choice is left to

@@ -316,8 +316,8 @@ namespace calronor.Pages.StrategicPlanning
                 itemName.Text = DefaultText(itemDetail.ItemName);
                 lblActualProgress.Text = DefaultText(Math.Round(itemDetail.ActualProgress, 2).ToString());
                 lblPlannedProgress.Text = DefaultText(Math.Round(itemDetail.PlannedProgress, 2).ToString());
-                lblSpentBudget.Text = DefaultText(itemDetail.SpentBudget.ToString("#,0"));
-                lblTotalBudget.Text = DefaultText(itemDetail.TotalBudget.ToString("#,0"));
+                lblSpentBudget.Text = DefaultText(itemDetail.SpentBudget.ToString(Constants.NumberWithZeroDecimalsFormat));
+                lblTotalBudget.Text = DefaultText(itemDetail.TotalBudget.ToString(Constants.NumberWithZeroDecimalsFormat));
                 lblRiskScore.Text = DefaultText(Math.Round(itemDetail.RiskScore, 2).ToString());
                 lblKPIScore.Text = DefaultText(Math.Round(itemDetail.KPIScore, 2).ToString());
 
