@@ -248,7 +248,7 @@ namespace calronor {
 			if ( selectedStatusIndex >= 0 ) {
 				int statuId = discussionBoardStatuses [ selectedStatusIndex ].DiscussionBoardStatusID;
 				for ( var i = 0; i < discussionBoardViewModelList.Count; i++) {
-					if ( ( int ) discussionBoardViewModelList [ i ].Status != ( int ) statuId ) {
+					if ( ( int ) discussionBoardViewModelList [ i ].Status != statuId ) {
 						filteredList.Remove ( discussionBoardViewModelList [ i ] );
 					}
 				}
@@ -258,7 +258,7 @@ namespace calronor {
 			if ( selectedTypeIndex >= 0 ) {
 				int finId = financialEntityTypes [ selectedTypeIndex ].FinancialEntityTypeID;
 				for ( var i = 0; i < discussionBoardViewModelList.Count; i++) {
-					if ( discussionBoardViewModelList [ i ].FinancialEntityTypeId != ( int ) finId ) {
+					if ( discussionBoardViewModelList [ i ].FinancialEntityTypeId != finId ) {
 						filteredList.Remove ( discussionBoardViewModelList [ i ] );
 					}
 				}

@@ -71,13 +71,12 @@ namespace calronor.Pages.HomePages
                     })
                 };
                 listView.ItemTapped += ListView_ItemTapped;
-                var btn_stack = new StackLayout
+                this.Content = new StackLayout
                 {
                     Children = {
                         listView
                     }
                 };
-                this.Content = btn_stack;
             }
         }
 

@@ -326,7 +326,6 @@ namespace calronor.Pages.RiskManagement
                 });
                 panelContentContainer.Children.Add(l);
             }
-            ;
             panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.fallback_response_plan_details, r.FallBackPlan));
             panelContentContainer.Children.Add(ConfigureAndSetGridLabels(ConfigureAndSetLabel(AppResources.plan_executed_at, r.FallBackPlanExecutedAt), ConfigureAndSetLabel(AppResources.execution_percentage, r.FallBackPlanProgress)));
             panelContentContainer.Children.Add(ConfigureAndSetLabel(AppResources.plan_execution_details, r.FallBackPlanProgressDetails));

@@ -109,12 +109,9 @@ namespace calronor.Pages.StrategicPlanning
             }
         }
        
-        private ObservableCollection<StrategicPlanItemDetail> GetStrategicPlan(int planYear)
+        private void GetStrategicPlan(int planYear)
         {
-            var datas = new ObservableCollection<StrategicPlanItemDetail>();
             Webservices.GetStrategicPlanDetails(planYear, HandleGetStrategicPlanDetailsResponse);
-
-            return datas;
         }
 
         private void HandleGetStrategicPlanDetailsResponse(bool isSuccess, bool isCachedData, string response)
@@ -166,13 +163,9 @@ namespace calronor.Pages.StrategicPlanning
             IsBusy = false;
         }
 
-        private ObservableCollection<StrategicPlanItemDetail> GetStrategicGoals(int strategicPlanID, int? goalCategoryId = null, int? levelInstanceId = null)
+        private void GetStrategicGoals(int strategicPlanID, int? goalCategoryId = null, int? levelInstanceId = null)
         {
-            var datas = new ObservableCollection<StrategicPlanItemDetail>();
             Webservices.GetStrategicGoalsDetails(strategicPlanID, goalCategoryId, levelInstanceId, HandleGetStrategicGoalsDetailsResponse);
-
-            return datas;
-
         }
 
         private void HandleGetStrategicGoalsDetailsResponse(bool isSuccess, bool isCachedData, string response)
@@ -189,8 +182,8 @@ namespace calronor.Pages.StrategicPlanning
                         PlannedProgress = item.PlannedProgress,
                         KPIScore = item.KPIScore,
                         RiskScore = item.RiskScore,
-                        SpentBudget = (decimal)item.SpentBudget,
-                        TotalBudget = (decimal)item.ApprovedBudget,
+                        SpentBudget = item.SpentBudget,
+                        TotalBudget = item.ApprovedBudget,
                         ItemName = item.Name,
                         ItemID = item.SWOTAnalysisGoalId.ToString(),
                         SWOTAnalysisID = item.SWOTAnalysisId,
@@ -204,13 +197,9 @@ namespace calronor.Pages.StrategicPlanning
             IsBusy = false;
         }
 
-        private ObservableCollection<StrategicPlanItemDetail> GetStrategicGoalCategories(int strategicPlanID)
+        private void GetStrategicGoalCategories(int strategicPlanID)
         {
-            var datas = new ObservableCollection<StrategicPlanItemDetail>();
             Webservices.GetStrategicGoalCategoryDetails(strategicPlanID, HandleGetStrategicGoalCategoriesDetailsResponse);
-
-            return datas;
-
         }
 
         private void HandleGetStrategicGoalCategoriesDetailsResponse(bool isSuccess, bool isCachedData, string response)
@@ -227,8 +216,8 @@ namespace calronor.Pages.StrategicPlanning
                         PlannedProgress = item.PlannedProgress,
                         KPIScore = item.KPIScore,
                         RiskScore = item.RiskScore,
-                        SpentBudget = (decimal)item.SpentBudget,
-                        TotalBudget = (decimal)item.ApprovedBudget,
+                        SpentBudget = item.SpentBudget,
+                        TotalBudget = item.ApprovedBudget,
                         ItemName = DataManager.IsArabic ? item.NameAr : item.NameEn,
                         ItemID = item.SWOTAnalysisGoalCategoryId.ToString(),
                         SWOTAnalysisID = item.SWOTAnalysisId,
@@ -242,12 +231,9 @@ namespace calronor.Pages.StrategicPlanning
             IsBusy = false;
         }
 
-        private ObservableCollection<StrategicPlanItemDetail> GetStrategicProjects(int goalId)
+        private void GetStrategicProjects(int goalId)
         {
-            var datas = new ObservableCollection<StrategicPlanItemDetail>();
             Webservices.GetStrategicProjectDetails(goalId, HandleGetStrategicProjectsResponse);
-
-            return datas;
         }
         private void HandleGetStrategicProjectsResponse(bool isSuccess, bool isCachedData, string response)
         {
@@ -262,8 +248,8 @@ namespace calronor.Pages.StrategicPlanning
                         ActualProgress = item.ActualProgress,
                         PlannedProgress = item.PlannedProgress,
                         RiskScore = item.RiskScore,
-                        SpentBudget = (decimal)item.SpentBudget,
-                        TotalBudget = (decimal)item.ApprovedBudget,
+                        SpentBudget = item.SpentBudget,
+                        TotalBudget = item.ApprovedBudget,
                         ItemName = DataManager.IsArabic ? item.NameAr : item.NameEn,
                         ItemID = item.ProjectId.ToString(),
                         ItemType = StrategicPlanItemTypeEnum.Project,
@@ -275,12 +261,9 @@ namespace calronor.Pages.StrategicPlanning
             IsEnabled = true;
             IsBusy = false;
         }
-        private ObservableCollection<StrategicPlanItemDetail> GetStrategicPlanLevelInstances(int strategicPlanID, int? parentLevelInstanceId = null)
+        private void GetStrategicPlanLevelInstances(int strategicPlanID, int? parentLevelInstanceId = null)
         {
-            var datas = new ObservableCollection<StrategicPlanItemDetail>();
             Webservices.GetStrategicLevelInstanceDetails(strategicPlanID, parentLevelInstanceId, HandleGetStrategicPlanLevelInstancesResponse);
-
-            return datas;
         }
 
         private void HandleGetStrategicPlanLevelInstancesResponse(bool isSuccess, bool isCachedData, string response)
@@ -297,8 +280,8 @@ namespace calronor.Pages.StrategicPlanning
                         PlannedProgress = item.PlannedProgress,
                         KPIScore = item.KPIScore,
                         RiskScore = item.RiskScore,
-                        SpentBudget = (decimal)item.SpentBudget,
-                        TotalBudget = (decimal)item.ApprovedBudget,
+                        SpentBudget = item.SpentBudget,
+                        TotalBudget = item.ApprovedBudget,
                         ItemName = item.Name,
                         ItemID = item.SWOTAnalysisLastLevelInstanceID.ToString(),
                         LevelInstanceOrder = item.LevelOrder,

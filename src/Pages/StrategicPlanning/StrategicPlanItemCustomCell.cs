@@ -124,7 +124,6 @@ namespace calronor.Pages.StrategicPlanning
                 gridDevice.Children.Add(topMenuLayout, 1, 0);
             }
 
-            Image deviceImage = new Image { Source = ImageSource.FromResource("calronor.Resources.ic_dashboard.png"), HorizontalOptions = LayoutOptions.FillAndExpand };
             StackLayout deviceImageContainerStackLayout = new StackLayout();
             deviceImageContainerStackLayout.BackgroundColor = Color.Transparent;
             deviceImageContainerStackLayout.HeightRequest = 20;
