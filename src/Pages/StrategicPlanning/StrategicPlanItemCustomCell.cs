@@ -27,23 +27,23 @@ namespace calronor.Pages.StrategicPlanning
 
             // Define the row and column definitions
 
-            var gridDevice = new Grid();
-            gridDevice.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            var topGrid = new Grid();
+            topGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             if (DataManager.IsArabic)
             {
-                gridDevice.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.2, GridUnitType.Star) });
-                gridDevice.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.8, GridUnitType.Star) });
+                topGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.2, GridUnitType.Star) });
+                topGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.8, GridUnitType.Star) });
             }
             else
             {
-                gridDevice.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.8, GridUnitType.Star) });
-                gridDevice.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.2, GridUnitType.Star) });
+                topGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.8, GridUnitType.Star) });
+                topGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.2, GridUnitType.Star) });
             }
 
 
-            StackLayout topDeviceLayout = new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand };
+            StackLayout topItemLayout = new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand };
 
-            //Device Stack Content
+            //Top item content
             itemImage.Source = ImageSource.FromResource("calronor.Resources.Percentage-48.png");
             itemImage.Aspect = Aspect.AspectFit;
             itemImage.HeightRequest = 32;
@@ -61,22 +61,22 @@ namespace calronor.Pages.StrategicPlanning
 
             if (DataManager.IsArabic)
             {
-                topDeviceLayout.Children.Add(itemName);
-                topDeviceLayout.Children.Add(itemImage);
+                topItemLayout.Children.Add(itemName);
+                topItemLayout.Children.Add(itemImage);
             }
             else
             {
-                topDeviceLayout.Children.Add(itemImage);
-                topDeviceLayout.Children.Add(itemName);
+                topItemLayout.Children.Add(itemImage);
+                topItemLayout.Children.Add(itemName);
             }
 
             if (DataManager.IsArabic)
             {
-                gridDevice.Children.Add(topDeviceLayout, 1, 0);
+                topGrid.Children.Add(topItemLayout, 1, 0);
             }
             else
             {
-                gridDevice.Children.Add(topDeviceLayout, 0, 0);
+                topGrid.Children.Add(topItemLayout, 0, 0);
             }
 
             StackLayout topMenuLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = DataManager.IsArabic ? LayoutOptions.StartAndExpand :LayoutOptions.EndAndExpand };
@@ -117,18 +117,18 @@ namespace calronor.Pages.StrategicPlanning
 
             if (DataManager.IsArabic)
             {
-                gridDevice.Children.Add(topMenuLayout, 0, 0);
+                topGrid.Children.Add(topMenuLayout, 0, 0);
             }
             else
             {
-                gridDevice.Children.Add(topMenuLayout, 1, 0);
+                topGrid.Children.Add(topMenuLayout, 1, 0);
             }
 
-            StackLayout deviceImageContainerStackLayout = new StackLayout();
-            deviceImageContainerStackLayout.BackgroundColor = Color.Transparent;
-            deviceImageContainerStackLayout.HeightRequest = 20;
+            StackLayout spacerStackLayout = new StackLayout();
+            spacerStackLayout.BackgroundColor = Color.Transparent;
+            spacerStackLayout.HeightRequest = 20;
 
-            //end Device Stack Content
+            //end top item content
             //start bottom stack contents 
 
             Grid bottomGrid = new Grid();
@@ -183,7 +183,7 @@ namespace calronor.Pages.StrategicPlanning
             }
 
 
-            //bond expenses
+            //budget
             StackLayout budgetStackLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
 
             Image budgetImage = new Image();
@@ -192,8 +192,8 @@ namespace calronor.Pages.StrategicPlanning
             lblSpentBudget.FontSize = AppUtils.GetSystemFontSize(NamedSize.Medium);
             lblSpentBudget.VerticalOptions = LayoutOptions.Center;
 
-            Image arrowImageForBond = new Image();
-            arrowImageForBond.Source = ImageSource.FromResource(calronor.Resx.AppResources.ArrowImage);
+            Image arrowImageForBudget = new Image();
+            arrowImageForBudget.Source = ImageSource.FromResource(calronor.Resx.AppResources.ArrowImage);
 
             lblTotalBudget.FontSize = AppUtils.GetSystemFontSize(NamedSize.Medium);
             lblTotalBudget.VerticalOptions = LayoutOptions.Center;
@@ -202,7 +202,7 @@ namespace calronor.Pages.StrategicPlanning
             if (DataManager.IsArabic)
             {
                 budgetStackLayout.Children.Add(lblTotalBudget);
-                budgetStackLayout.Children.Add(arrowImageForBond);
+                budgetStackLayout.Children.Add(arrowImageForBudget);
                 budgetStackLayout.Children.Add(lblSpentBudget);
                 budgetStackLayout.Children.Add(budgetImage);
                 budgetStackLayout.HorizontalOptions = LayoutOptions.EndAndExpand;
@@ -212,7 +212,7 @@ namespace calronor.Pages.StrategicPlanning
             {
                 budgetStackLayout.Children.Add(budgetImage);
                 budgetStackLayout.Children.Add(lblSpentBudget);
-                budgetStackLayout.Children.Add(arrowImageForBond);
+                budgetStackLayout.Children.Add(arrowImageForBudget);
                 budgetStackLayout.Children.Add(lblTotalBudget);
                 bottomGrid.Children.Add(budgetStackLayout, 0, 1);
             }
@@ -272,8 +272,8 @@ namespace calronor.Pages.StrategicPlanning
             }
 
             // Add the contents to the root
-            rootLayout.Children.Add(gridDevice);
-            rootLayout.Children.Add(deviceImageContainerStackLayout);
+            rootLayout.Children.Add(topGrid);
+            rootLayout.Children.Add(spacerStackLayout);
             rootLayout.Children.Add(bottomGrid);
 
             this.View = rootLayout;

@@ -15,87 +15,87 @@ namespace calronor.Pages.StrategicPlanning
         {
             InitializeComponent();
            
-            var sprimgHorizontalLayout = new Image();
-            sprimgHorizontalLayout.WidthRequest = 128;
-            sprimgHorizontalLayout.HeightRequest = 128;
-            sprimgHorizontalLayout.Aspect = Aspect.AspectFill;
-            sprimgHorizontalLayout.HorizontalOptions = LayoutOptions.Center;
-            sprimgHorizontalLayout.VerticalOptions = LayoutOptions.Center;
-            var spLabelHorizontalLayout = new Label();
-            spLabelHorizontalLayout.HorizontalOptions = LayoutOptions.Center;
-            spLabelHorizontalLayout.VerticalOptions = LayoutOptions.Center;
-            spLabelHorizontalLayout.HorizontalTextAlignment = TextAlignment.Center;
-            spLabelHorizontalLayout.WidthRequest = 200;
-            spLabelHorizontalLayout.TextColor = Color.Black;
-            spLabelHorizontalLayout.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
+            var bscImage = new Image();
+            bscImage.WidthRequest = 128;
+            bscImage.HeightRequest = 128;
+            bscImage.Aspect = Aspect.AspectFill;
+            bscImage.HorizontalOptions = LayoutOptions.Center;
+            bscImage.VerticalOptions = LayoutOptions.Center;
+            var levelsLabel = new Label();
+            levelsLabel.HorizontalOptions = LayoutOptions.Center;
+            levelsLabel.VerticalOptions = LayoutOptions.Center;
+            levelsLabel.HorizontalTextAlignment = TextAlignment.Center;
+            levelsLabel.WidthRequest = 200;
+            levelsLabel.TextColor = Color.Black;
+            levelsLabel.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
 
-            var LevelsVerticalLayout = new Image();
-            LevelsVerticalLayout.WidthRequest = 128;
-            LevelsVerticalLayout.HeightRequest = 128;
-            LevelsVerticalLayout.Aspect = Aspect.AspectFill;
-            LevelsVerticalLayout.HorizontalOptions = LayoutOptions.Center;
-            LevelsVerticalLayout.VerticalOptions = LayoutOptions.Center;
-            var LevelsLabelVerticalLayout = new Label();
-            LevelsLabelVerticalLayout.HorizontalOptions = LayoutOptions.Center;
-            LevelsLabelVerticalLayout.VerticalOptions = LayoutOptions.Center;
-            LevelsLabelVerticalLayout.WidthRequest = 200;
-            LevelsLabelVerticalLayout.TextColor = Color.Black;
-            LevelsLabelVerticalLayout.HorizontalTextAlignment = TextAlignment.Center;
-            LevelsLabelVerticalLayout.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
+            var levelsImage = new Image();
+            levelsImage.WidthRequest = 128;
+            levelsImage.HeightRequest = 128;
+            levelsImage.Aspect = Aspect.AspectFill;
+            levelsImage.HorizontalOptions = LayoutOptions.Center;
+            levelsImage.VerticalOptions = LayoutOptions.Center;
+            var bscLabel = new Label();
+            bscLabel.HorizontalOptions = LayoutOptions.Center;
+            bscLabel.VerticalOptions = LayoutOptions.Center;
+            bscLabel.WidthRequest = 200;
+            bscLabel.TextColor = Color.Black;
+            bscLabel.HorizontalTextAlignment = TextAlignment.Center;
+            bscLabel.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
 
-            var govplanVerticalLayout = new Image();
-            govplanVerticalLayout.WidthRequest = 128;
-            govplanVerticalLayout.HeightRequest = 128;
-            govplanVerticalLayout.Aspect = Aspect.AspectFill;
-            govplanVerticalLayout.HorizontalOptions = LayoutOptions.Center;
-            govplanVerticalLayout.VerticalOptions = LayoutOptions.Center;
-            var govplanLabelVerticalLayout = new Label();
-            govplanLabelVerticalLayout.HorizontalOptions = LayoutOptions.Center;
-            govplanLabelVerticalLayout.VerticalOptions = LayoutOptions.Center;
-            govplanLabelVerticalLayout.WidthRequest = 200;
-            govplanLabelVerticalLayout.TextColor = Color.Black;
-            govplanLabelVerticalLayout.HorizontalTextAlignment = TextAlignment.Center;
-            govplanLabelVerticalLayout.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
+            var govPlanImage = new Image();
+            govPlanImage.WidthRequest = 128;
+            govPlanImage.HeightRequest = 128;
+            govPlanImage.Aspect = Aspect.AspectFill;
+            govPlanImage.HorizontalOptions = LayoutOptions.Center;
+            govPlanImage.VerticalOptions = LayoutOptions.Center;
+            var govPlanLabel = new Label();
+            govPlanLabel.HorizontalOptions = LayoutOptions.Center;
+            govPlanLabel.VerticalOptions = LayoutOptions.Center;
+            govPlanLabel.WidthRequest = 200;
+            govPlanLabel.TextColor = Color.Black;
+            govPlanLabel.HorizontalTextAlignment = TextAlignment.Center;
+            govPlanLabel.FontSize = AppUtils.GetSystemFontSize(NamedSize.Large);
 
-            sprimgHorizontalLayout.Source = ImageSource.FromResource("calronor.Resources.squareshape-128.png");
-            LevelsVerticalLayout.Source = ImageSource.FromResource("calronor.Resources.flow_chart-128.png");
-            govplanVerticalLayout.Source = ImageSource.FromResource("calronor.Resources.GovPlan.png");
+            bscImage.Source = ImageSource.FromResource("calronor.Resources.squareshape-128.png");
+            levelsImage.Source = ImageSource.FromResource("calronor.Resources.flow_chart-128.png");
+            govPlanImage.Source = ImageSource.FromResource("calronor.Resources.GovPlan.png");
 
             var levelTapGestureRec = new TapGestureRecognizer();
             levelTapGestureRec.NumberOfTapsRequired = 1;
             levelTapGestureRec.Tapped += ImgLevelsTap_Tapped;
-            LevelsVerticalLayout.GestureRecognizers.Add(levelTapGestureRec);
+            levelsImage.GestureRecognizers.Add(levelTapGestureRec);
 
             var bscTapGestureRec = new TapGestureRecognizer();
             bscTapGestureRec.NumberOfTapsRequired = 1;
             bscTapGestureRec.Tapped += ImgBSCTap_Tapped;
-            sprimgHorizontalLayout.GestureRecognizers.Add(bscTapGestureRec);
+            bscImage.GestureRecognizers.Add(bscTapGestureRec);
 
-            spLabelHorizontalLayout.Text = AppResources.strategic_plan;
-            LevelsLabelVerticalLayout.Text = AppResources.balanced_scorecards;
-            govplanLabelVerticalLayout.Text = AppResources.GovPlan;
+            levelsLabel.Text = AppResources.strategic_plan;
+            bscLabel.Text = AppResources.balanced_scorecards;
+            govPlanLabel.Text = AppResources.GovPlan;
 
             if (DataManager.IsArabic)
             {
 
-                grdStrategicPlanLevels.Children.Add(LevelsVerticalLayout, 1, 0);
-                grdStrategicPlanLevels.Children.Add(spLabelHorizontalLayout, 1, 1);
-                grdStrategicPlanLevels.Children.Add(sprimgHorizontalLayout, 0, 0);
-                grdStrategicPlanLevels.Children.Add(LevelsLabelVerticalLayout, 0, 1);
+                grdStrategicPlanLevels.Children.Add(levelsImage, 1, 0);
+                grdStrategicPlanLevels.Children.Add(levelsLabel, 1, 1);
+                grdStrategicPlanLevels.Children.Add(bscImage, 0, 0);
+                grdStrategicPlanLevels.Children.Add(bscLabel, 0, 1);
 
-                grdGovPlanLevels.Children.Add(govplanVerticalLayout, 0, 0);
-                grdGovPlanLevels.Children.Add(govplanLabelVerticalLayout, 0, 1);
+                grdGovPlanLevels.Children.Add(govPlanImage, 0, 0);
+                grdGovPlanLevels.Children.Add(govPlanLabel, 0, 1);
 
             }
             else
             {
-                grdStrategicPlanLevels.Children.Add(LevelsVerticalLayout, 0, 0);
-                grdStrategicPlanLevels.Children.Add(spLabelHorizontalLayout, 0, 1);
-                grdStrategicPlanLevels.Children.Add(sprimgHorizontalLayout, 1, 0);
-                grdStrategicPlanLevels.Children.Add(LevelsLabelVerticalLayout, 1, 1);
+                grdStrategicPlanLevels.Children.Add(levelsImage, 0, 0);
+                grdStrategicPlanLevels.Children.Add(levelsLabel, 0, 1);
+                grdStrategicPlanLevels.Children.Add(bscImage, 1, 0);
+                grdStrategicPlanLevels.Children.Add(bscLabel, 1, 1);
 
-                grdGovPlanLevels.Children.Add(govplanVerticalLayout, 0, 0);
-                grdGovPlanLevels.Children.Add(govplanLabelVerticalLayout, 0, 1);
+                grdGovPlanLevels.Children.Add(govPlanImage, 0, 0);
+                grdGovPlanLevels.Children.Add(govPlanLabel, 0, 1);
             }
             AppUtils.AddPageTitle(this.pageTitleStackLayout, AppResources.StrategicPlanDisplayType, this);
         }
