@@ -156,11 +156,11 @@ namespace calronor
                             // moved to another code counts as new.
                             if (d.WorkActionCode == dI.WorkActionCode)
                             {
-                                foreach (string entId2 in d.WorkActionItemIDs)
+                                foreach (string downloadedId in d.WorkActionItemIDs)
                                 {
-                                    foreach (string entId in dI.WorkActionItemIDs)
+                                    foreach (string savedId in dI.WorkActionItemIDs)
                                     {
-                                        if (entId2 == entId)
+                                        if (downloadedId == savedId)
                                         {
                                             total--;
                                         }

@@ -161,16 +161,16 @@ namespace calronor
             var listTapGestureRecognizer = new TapGestureRecognizer();
             listTapGestureRecognizer.Tapped += (s, e) =>
             {
-                var page = (s as View).BindingContext as DiscussionBoardViewModel;
-                DiscussionBoardViewModel.Navigation.PushAsync(new ParticipantListPage(!page.IsClosed, page.DiscussionBoardId));
+                var viewModel = (s as View).BindingContext as DiscussionBoardViewModel;
+                DiscussionBoardViewModel.Navigation.PushAsync(new ParticipantListPage(!viewModel.IsClosed, viewModel.DiscussionBoardId));
             };
             listImage.GestureRecognizers.Add(listTapGestureRecognizer);
 
             var editTapGestureRecognizer = new TapGestureRecognizer();
             editTapGestureRecognizer.Tapped += (s, e) =>
             {
-                var page = (s as View).BindingContext as DiscussionBoardViewModel;
-                Webservices.getDiscussionBoard(page.DiscussionBoardId, (isSuccess, isCachedData, response) =>
+                var viewModel = (s as View).BindingContext as DiscussionBoardViewModel;
+                Webservices.getDiscussionBoard(viewModel.DiscussionBoardId, (isSuccess, isCachedData, response) =>
                 {
                     if (isSuccess)
                     {

@@ -61,13 +61,13 @@ namespace calronor
 
 						UsersPicker.SelectedIndexChanged += (object sender, EventArgs e) => {
 							if (UsersPicker.SelectedIndex >= 0) {
-								var p = AllMembersList[UsersPicker.SelectedIndex];
-								AllMembersList.Remove(p);
-								AddedMembersList.Add(p);
-								AddUserItemView(p);
+								var member = AllMembersList[UsersPicker.SelectedIndex];
+								AllMembersList.Remove(member);
+								AddedMembersList.Add(member);
+								AddUserItemView(member);
 								UsersPicker.SelectedIndex = -1;
 								// The picker still reads the picked item after this handler, so the item leaves it afterwards.
-								Device.BeginInvokeOnMainThread(() => UsersPicker.Items.Remove(p.Name));
+								Device.BeginInvokeOnMainThread(() => UsersPicker.Items.Remove(member.Name));
 							}
 						};
 
@@ -134,7 +134,7 @@ namespace calronor
 				Width = new GridLength (.3, GridUnitType.Star)
 			});
 
-			var col1 = new Label () {
+			var nameLabel = new Label () {
 				Text = member.Name,
 				BackgroundColor = Color.White,
 				TextColor = Color.Blue,
@@ -143,7 +143,7 @@ namespace calronor
 
 
 
-			var col2 = new Label () {
+			var deleteLabel = new Label () {
 				Text = AppResources.delete,
 				BackgroundColor = Color.Red,
 				TextColor = Color.White,
@@ -173,11 +173,11 @@ namespace calronor
 				UsersHeaderGrid.IsVisible = AddedMembersList.Count != 0;
 			});
 
-			col2.GestureRecognizers.Add (labelTapGestureRecognizer);
+			deleteLabel.GestureRecognizers.Add (labelTapGestureRecognizer);
 
-			grid.Children.Add (col1, 0, 0);
+			grid.Children.Add (nameLabel, 0, 0);
 			grid.Children.Add (switchParent, 1, 0);
-			grid.Children.Add (col2, 2, 0);
+			grid.Children.Add (deleteLabel, 2, 0);
 
 			UsersStackLayout.Children.Add (grid);
 
@@ -208,11 +208,11 @@ namespace calronor
 			}
 
 			if (AddedMembersList.Count > 0 && !isPublic) {
-				int[] array = new int [AddedMembersList.Count];
-				for (int i = 0; i < array.Length; i++) {
-					array [i] = AddedMembersList [i].ID;
+				int[] memberIds = new int [AddedMembersList.Count];
+				for (int i = 0; i < memberIds.Length; i++) {
+					memberIds [i] = AddedMembersList [i].ID;
 				}
-				entity.CustomMemberUserAccountIds = array;
+				entity.CustomMemberUserAccountIds = memberIds;
 			} else {
 				entity.CustomMemberUserAccountIds = null;
 			}

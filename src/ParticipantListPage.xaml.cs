@@ -296,7 +296,7 @@ namespace calronor
                 return;
             }
 
-            var p = new EDiscussionBoardParticipant
+            var comment = new EDiscussionBoardParticipant
             {
                 DiscussionBoardId = DiscussionBoardID,
                 CreatedBy = DataManager.CurrentUserAccount.UserAccountId,
@@ -305,7 +305,7 @@ namespace calronor
 
             // On success the entry is cleared and FetchList(false) appends the new comment without
             // the sound. On failure the text stays in the entry.
-            Webservices.postParticipant(AppUtils.toJson(p), delegate (bool isSuccess, bool isCachedData, string response)
+            Webservices.postParticipant(AppUtils.toJson(comment), delegate (bool isSuccess, bool isCachedData, string response)
             {
                 if (isSuccess) {
                     CommentEntry.Text = string.Empty;

@@ -48,12 +48,12 @@ namespace calronor.Pages.HomePages
                     HasUnevenRows = true,
                     ItemTemplate = new DataTemplate(() =>
                     {
-                        var cell = new Label();
-                        cell.SetBinding(Label.TextProperty, "WorkActionText");
-                        cell.FontSize = AppUtils.GetSystemFontSize(NamedSize.Medium);
-                        cell.TextColor = Color.Gray;
-                        cell.HorizontalOptions = DataManager.IsArabic ? LayoutOptions.EndAndExpand : LayoutOptions.StartAndExpand;
-                        cell.HorizontalTextAlignment = DataManager.IsArabic ? TextAlignment.End : TextAlignment.Start;
+                        var label = new Label();
+                        label.SetBinding(Label.TextProperty, "WorkActionText");
+                        label.FontSize = AppUtils.GetSystemFontSize(NamedSize.Medium);
+                        label.TextColor = Color.Gray;
+                        label.HorizontalOptions = DataManager.IsArabic ? LayoutOptions.EndAndExpand : LayoutOptions.StartAndExpand;
+                        label.HorizontalTextAlignment = DataManager.IsArabic ? TextAlignment.End : TextAlignment.Start;
                         var viewCell = new ViewCell
                         {
                             View = new StackLayout
@@ -63,7 +63,7 @@ namespace calronor.Pages.HomePages
                                 MinimumHeightRequest = 50,
                                 HorizontalOptions = LayoutOptions.Fill,
                                 Children = {
-                    cell
+                    label
                 }
                             }
                         };
@@ -94,14 +94,14 @@ namespace calronor.Pages.HomePages
             else
             {
                 var page = new RiskManagement.RiskList();
-                var risksearchparm = new RiskReportsSearchParam();
-                risksearchparm.CurrentUserAccountID = DataManager.CurrentUserAccount.UserAccountId;
-                risksearchparm.RiskStatusID = (int)RiskStatusEnum.OPEN;
+                var riskSearchParam = new RiskReportsSearchParam();
+                riskSearchParam.CurrentUserAccountID = DataManager.CurrentUserAccount.UserAccountId;
+                riskSearchParam.RiskStatusID = (int)RiskStatusEnum.OPEN;
                 // Formats the date one month from now as day-month-year. The fixed en-US culture
                 // keeps the output the same whatever the device locale is.
-                risksearchparm.TargetDate = DateTime.Now.AddMonths(1).ToString("dd-MM-yyyy", new System.Globalization.CultureInfo("en-US"));
+                riskSearchParam.TargetDate = DateTime.Now.AddMonths(1).ToString("dd-MM-yyyy", new System.Globalization.CultureInfo("en-US"));
                 // The search parameters are set on the page before it is pushed.
-                page.GetRiskList(risksearchparm);
+                page.GetRiskList(riskSearchParam);
                 Navigation.PushAsync(page);
             }
         }
