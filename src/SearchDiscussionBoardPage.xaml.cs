@@ -246,9 +246,9 @@ namespace calronor {
 
 			// FILTER STATUS
 			if ( selectedStatusIndex >= 0 ) {
-				int statuId = discussionBoardStatuses [ selectedStatusIndex ].DiscussionBoardStatusID;
+				int statusId = discussionBoardStatuses [ selectedStatusIndex ].DiscussionBoardStatusID;
 				for ( var i = 0; i < discussionBoardViewModelList.Count; i++) {
-					if ( ( int ) discussionBoardViewModelList [ i ].Status != statuId ) {
+					if ( ( int ) discussionBoardViewModelList [ i ].Status != statusId ) {
 						filteredList.Remove ( discussionBoardViewModelList [ i ] );
 					}
 				}

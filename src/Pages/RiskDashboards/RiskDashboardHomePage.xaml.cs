@@ -12,7 +12,7 @@ namespace calronor.Pages.RiskDashboards
         public List<View> ControlList { get; set; }
         public bool SwitchedToArabic { get; set; }
 
-        private void RiskManagementHomePage_LayoutChanged(object sender, EventArgs e)
+        private void RiskDashboardHomePage_LayoutChanged(object sender, EventArgs e)
         {
             if (DataManager.IsArabic && !SwitchedToArabic)
             {
@@ -26,7 +26,7 @@ namespace calronor.Pages.RiskDashboards
             InitializeComponent();
             ControlList = new List<View>();
 
-            LayoutChanged += RiskManagementHomePage_LayoutChanged;
+            LayoutChanged += RiskDashboardHomePage_LayoutChanged;
 
             InitializeUI();
         }

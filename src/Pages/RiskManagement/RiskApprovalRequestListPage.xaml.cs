@@ -111,8 +111,8 @@ namespace calronor.Pages.RiskManagement
             UserAccount currentUserAccount = DataManager.CurrentUserAccount;
             ERiskApprovalRequestListSearch searchAPI = new ERiskApprovalRequestListSearch();
             searchAPI.CurrentUserAccountID = currentUserAccount.UserAccountId.ToString();
-            int filterTypeIndex = typeListMappings[FilterTypePicker.SelectedIndex];
-            searchAPI.FilterType = filterTypeIndex.ToString();
+            int filterType = typeListMappings[FilterTypePicker.SelectedIndex];
+            searchAPI.FilterType = filterType.ToString();
 
             if (currentUserAccount.DepartmentID != null)
             {
@@ -359,7 +359,7 @@ namespace calronor.Pages.RiskManagement
                 var riskNameLbl = AppUtils.GetFormattedLabel(Resx.AppResources.risk_name, "");
                 var goalAndProjectLbl = AppUtils.GetFormattedLabel(Resx.AppResources.goal_project_name, "");
                 var riskSectorLbl = AppUtils.GetFormattedLabel(Resx.AppResources.risk_sector, "");
-                var ridkDepartmentLbl = AppUtils.GetFormattedLabel(Resx.AppResources.risk_department, "");
+                var riskDepartmentLbl = AppUtils.GetFormattedLabel(Resx.AppResources.risk_department, "");
                 var assignedDateLbl = AppUtils.GetFormattedLabel(Resx.AppResources.assigned_date, "");
                 var sentDepartmentLbl = AppUtils.GetFormattedLabel(Resx.AppResources.sent_department, "");
                 var sentSectorLbl = AppUtils.GetFormattedLabel(Resx.AppResources.sent_sector, "");
@@ -369,7 +369,7 @@ namespace calronor.Pages.RiskManagement
                 RiskNameSpan = riskNameLbl.FormattedText.Spans[1];
                 GoalAndProjectSpan = goalAndProjectLbl.FormattedText.Spans[1];
                 RiskSectorSpan = riskSectorLbl.FormattedText.Spans[1];
-                RiskDepartmentSpan = ridkDepartmentLbl.FormattedText.Spans[1];
+                RiskDepartmentSpan = riskDepartmentLbl.FormattedText.Spans[1];
                 AssignedDateSpan = assignedDateLbl.FormattedText.Spans[1];
                 SentDepartmentSpan = sentDepartmentLbl.FormattedText.Spans[1];
                 SentSectorSpan = sentSectorLbl.FormattedText.Spans[1];
@@ -379,7 +379,7 @@ namespace calronor.Pages.RiskManagement
                 mainLayout.Children.Add(riskNameLbl);
                 mainLayout.Children.Add(goalAndProjectLbl);
                 mainLayout.Children.Add(riskSectorLbl);
-                mainLayout.Children.Add(ridkDepartmentLbl);
+                mainLayout.Children.Add(riskDepartmentLbl);
                 mainLayout.Children.Add(assignedDateLbl);
                 mainLayout.Children.Add(sentDepartmentLbl);
                 mainLayout.Children.Add(sentSectorLbl);

@@ -321,34 +321,34 @@ namespace calronor.Pages.StrategicPlanning
             lblParentItemKPIScore = new Label();
             if (DataManager.IsArabic)
             {
-                grdParnetItemDetails.ColumnDefinitions[0].Width = new GridLength(0.4, GridUnitType.Star);
-                grdParnetItemDetails.ColumnDefinitions[1].Width = new GridLength(0.6, GridUnitType.Star);
+                grdParentItemDetails.ColumnDefinitions[0].Width = new GridLength(0.4, GridUnitType.Star);
+                grdParentItemDetails.ColumnDefinitions[1].Width = new GridLength(0.6, GridUnitType.Star);
                 imageList.Children.Add(lblParentItemPlannedProgress); imageList.Children.Add(imgParentItemToProgress); imageList.Children.Add(lblParentItemActualProgress); imageList.Children.Add(imgParentItemProgress);
-                grdParnetItemDetails.Children.Add(imageList, 1, 0); imageList.HorizontalOptions = LayoutOptions.EndAndExpand;
+                grdParentItemDetails.Children.Add(imageList, 1, 0); imageList.HorizontalOptions = LayoutOptions.EndAndExpand;
 
                 imageScore.Children.Add(lblParentItemRiskScore); imageScore.Children.Add(imgParentItemRiskScore);
-                grdParnetItemDetails.Children.Add(imageScore, 0, 0); imageScore.HorizontalOptions = LayoutOptions.EndAndExpand;
+                grdParentItemDetails.Children.Add(imageScore, 0, 0); imageScore.HorizontalOptions = LayoutOptions.EndAndExpand;
 
                 imageBudget.Children.Add(lblParentItemTotalBudget); imageBudget.Children.Add(imgParentItemToBudget); imageBudget.Children.Add(lblParentItemSpentBudget); imageBudget.Children.Add(imgParentItemBudget);
-                grdParnetItemDetails.Children.Add(imageBudget, 1, 1); imageBudget.HorizontalOptions = LayoutOptions.EndAndExpand;
+                grdParentItemDetails.Children.Add(imageBudget, 1, 1); imageBudget.HorizontalOptions = LayoutOptions.EndAndExpand;
 
                 imageKPI.Children.Add(lblParentItemKPIScore); imageKPI.Children.Add(imgParentItemKPIScore);
-                grdParnetItemDetails.Children.Add(imageKPI, 0, 1); imageKPI.HorizontalOptions = LayoutOptions.EndAndExpand;
+                grdParentItemDetails.Children.Add(imageKPI, 0, 1); imageKPI.HorizontalOptions = LayoutOptions.EndAndExpand;
             }
             else
             {
                 imageList.Children.Add(imgParentItemProgress); imageList.Children.Add(lblParentItemActualProgress); imageList.Children.Add(imgParentItemToProgress); imageList.Children.Add(lblParentItemPlannedProgress);
-                grdParnetItemDetails.Children.Add(imageList, 0, 0);
+                grdParentItemDetails.Children.Add(imageList, 0, 0);
 
                 imageScore.Children.Add(imgParentItemRiskScore); imageScore.Children.Add(lblParentItemRiskScore);
-                grdParnetItemDetails.Children.Add(imageScore, 1, 0);
+                grdParentItemDetails.Children.Add(imageScore, 1, 0);
 
                 imageBudget.Children.Add(imgParentItemBudget); imageBudget.Children.Add(lblParentItemSpentBudget); imageBudget.Children.Add(imgParentItemToBudget); imageBudget.Children.Add(lblParentItemTotalBudget);
-                grdParnetItemDetails.Children.Add(imageBudget, 0, 1);
+                grdParentItemDetails.Children.Add(imageBudget, 0, 1);
 
 
                 imageKPI.Children.Add(imgParentItemKPIScore); imageKPI.Children.Add(lblParentItemKPIScore);
-                grdParnetItemDetails.Children.Add(imageKPI, 1, 1);
+                grdParentItemDetails.Children.Add(imageKPI, 1, 1);
             }
 
             StrategicPlanItemCustomCell.AdjustImage(imgParentItemProgress);

@@ -25,7 +25,7 @@ namespace calronor.Pages.StrategicPlanning
                 Format = "dd/MM/yyyy"
             };
            
-            fromDate.DateSelected += FromDate_DateSelected1;
+            fromDate.DateSelected += FromDate_DateSelected;
             toDate.DateSelected += ToDate_DateSelected;
             fromDateLbl.HorizontalTextAlignment = TextAlignment.Center;
             toDateLbl.HorizontalTextAlignment = TextAlignment.Center;
@@ -67,7 +67,7 @@ namespace calronor.Pages.StrategicPlanning
             AppUtils.SetCulture(IsArabic);
         }
 
-        private void FromDate_DateSelected1(object sender, DateChangedEventArgs e)
+        private void FromDate_DateSelected(object sender, DateChangedEventArgs e)
         {
             LoadKPIDashboard();
         }

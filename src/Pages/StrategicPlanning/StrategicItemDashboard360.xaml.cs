@@ -31,9 +31,9 @@ namespace calronor.Pages.StrategicPlanning
         /// Only the Category case reads associatedItemId. An item type not listed here makes no
         /// call, so the page stays empty.
         /// </summary>
-        public void LoadDashboard(StrategicPlanItemTypeEnum strItemDashboard360Type, int itemId,int associatedItemId=0)
+        public void LoadDashboard(StrategicPlanItemTypeEnum itemType, int itemId,int associatedItemId=0)
         {
-            switch (strItemDashboard360Type)
+            switch (itemType)
             {
                 case StrategicPlanItemTypeEnum.Plan:
                     Webservices.GetStrategicPlanDashboard360(itemId, HandleGetDashboard360Response);              
