@@ -1,6 +1,6 @@
 /*
- * Jobs 1-4 (start, sign in, language, sign out), then what happens when signing in or a call to
- * the web service fails.
+ * Start, sign in, language and sign out, then what happens when signing in or a call to the web
+ * service fails.
  */
 using System;
 using System.Globalization;
@@ -16,7 +16,7 @@ namespace calronor.Tests
     public class AccountTests : AppTest
     {
         [Fact]
-        public void Job01_Start_ShowsHomeInANavigationPageWithTheLoginPageOverIt()
+        public void Start_ShowsHomeInANavigationPageWithTheLoginPageOverIt()
         {
             var navigation = Assert.IsType<NavigationPage>(Phone.App.MainPage);
             Assert.IsType<HomePage>(navigation.RootPage);
@@ -27,7 +27,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job02_SignIn_StoresTheAccountAndItsPrivileges_AndRemembersTheCredentials()
+        public void SignIn_StoresTheAccountAndItsPrivileges_AndRemembersTheCredentials()
         {
             SignIn("manager", remember: true);
 
@@ -50,7 +50,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job03_Language_IsStoredAndAppliedAtTheNextStart_WithMirroredLayoutsAndArabicTextsAndNames()
+        public void Language_IsStoredAndAppliedAtTheNextStart_WithMirroredLayoutsAndArabicTextsAndNames()
         {
             Open(AppResources.language);
             Assert.True(Phone.Alert.IsActionSheet);
@@ -82,7 +82,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job04_SignOut_ForgetsTheAccountAndItsNotifications_AndShowsTheLoginPage()
+        public void SignOut_ForgetsTheAccountAndItsNotifications_AndShowsTheLoginPage()
         {
             SignIn();
             Phone.AdvanceTime(TimeSpan.FromSeconds(10));

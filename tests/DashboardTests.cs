@@ -1,5 +1,5 @@
 /*
- * Jobs 14-19: system notifications, the risk dashboards' home page and its four dashboards, each
+ * System notifications, the risk dashboards' home page and its four dashboards, each
  * chart filled with the values the web service computes from data.json.
  */
 using System.Linq;
@@ -21,7 +21,7 @@ namespace calronor.Tests
         static string Doughnut(string title, string value) => $"{title} = {value}";
 
         [Fact]
-        public void Job14_SystemNotifications_OneButtonPerTypeWithItsCount_EachListsItsAlerts()
+        public void SystemNotifications_OneButtonPerTypeWithItsCount_EachListsItsAlerts()
         {
             var screen = Open(AppResources.system_notifications);
             var buttons = Regex.Matches(screen, "image calronor.Resources.([\\w.]+)\\.png\\s+\\d+\\.\\s+label \"(\\d+)\"")
@@ -37,7 +37,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job15_RiskDashboards_EachEnabledOnlyWithItsPrivilege()
+        public void RiskDashboards_EachEnabledOnlyWithItsPrivilege()
         {
             // The manager may see the project manager and sector manager dashboards only.
             Open(Risk("RiskDashboard"), "manager");
@@ -51,7 +51,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job16_ProjectManagerDashboard_OpenRisksOfTheUsersProjects()
+        public void ProjectManagerDashboard_OpenRisksOfTheUsersProjects()
         {
             var screen = Dashboard("ic_project_manager");
             Assert.Equal(AppResources.project_manager_monitoring_panel, Phone.CurrentPage.Title);
@@ -61,7 +61,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job17_RiskManagerDashboard_AllRisks()
+        public void RiskManagerDashboard_AllRisks()
         {
             var screen = Dashboard("ic_risk_manager");
             Assert.Equal(AppResources.risk_manager_monitoring_panel, Phone.CurrentPage.Title);
@@ -81,7 +81,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job18_SectorManagerDashboard_RisksOfTheUsersSector()
+        public void SectorManagerDashboard_RisksOfTheUsersSector()
         {
             var screen = Dashboard("ic_sector_manager");
             Assert.Equal(AppResources.sector_manager_monitoring_panel, Phone.CurrentPage.Title);
@@ -95,7 +95,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job19_SeniorManagementDashboard_AllRisks()
+        public void SeniorManagementDashboard_AllRisks()
         {
             var screen = Dashboard("ic_senior_management");
             Assert.Equal(AppResources.senior_management_monitoring_panel, Phone.CurrentPage.Title);

@@ -1,5 +1,5 @@
 /*
- * Jobs 10-13 (search, new / edit, conclude, comments), then the search page's paging, pickers and
+ * Search, new / edit, conclude and comments, then the search page's paging, pickers and
  * row icons, the new discussion page's refusals, and the comment list's placeholder, date formats
  * and polling.
  */
@@ -36,7 +36,7 @@ namespace calronor.Tests
             .Select(m => m.Groups[2].Value).ToArray();
 
         [Fact]
-        public void Job10_SearchDiscussions_TextUnreadTypeAndStatus_EightAPage_WithUnreadBadges()
+        public void SearchDiscussions_TextUnreadTypeAndStatus_EightAPage_WithUnreadBadges()
         {
             var screen = Search();
             Shows(screen, "list (8 rows)", "label \"1/2\"", Records(11));
@@ -65,7 +65,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job11_NewDiscussion_SaveCreates_UpdateChanges_AndTheEditIconLoadsIt()
+        public void NewDiscussion_SaveCreates_UpdateChanges_AndTheEditIconLoadsIt()
         {
             var screen = Open(AppResources.new_discussion_page_title);
             Shows(screen, $"button \"{AppResources.save}\"");
@@ -93,7 +93,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job12_Conclude_RefusesAnEmptyText_ClosesTheBoard_AndThenShowsTheConclusion()
+        public void Conclude_RefusesAnEmptyText_ClosesTheBoard_AndThenShowsTheConclusion()
         {
             Search();
             var screen = TapIcon("Energy price hedging", "ic_conclude");
@@ -116,7 +116,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job13_Comments_NewestFiveOldestFirst_ShowMore_Send_AndOthersArriveWithASound()
+        public void Comments_NewestFiveOldestFirst_ShowMore_Send_AndOthersArriveWithASound()
         {
             Search("readiness");
             var screen = TapIcon("Portal launch readiness", "ic_list");

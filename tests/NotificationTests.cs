@@ -1,5 +1,5 @@
 /*
- * Job 24, the background notifications, then the rules by which App counts unseen items: counts
+ * The background notifications, then the rules by which App counts unseen items: counts
  * that changed, the open board, unchanged saved data, and IDs under another type or code.
  */
 using System;
@@ -34,7 +34,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job24_BackgroundNotifications_OneForEachKind_AndTappingThemOpensTheirLists()
+        public void BackgroundNotifications_OneForEachKind_AndTappingThemOpensTheirLists()
         {
             SignIn();
             // The admin has three unread board alerts, two requests to decide and one risk to close.

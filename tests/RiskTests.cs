@@ -1,5 +1,5 @@
 /*
- * Jobs 5-9 (work actions, risk register, approval requests, risk summary, risk discussions), then
+ * Work actions, risk register, approval requests, risk summary and risk discussions, then
  * the approval list's filter mapping and sector / department pickers, and the risk summary's
  * branches.
  */
@@ -21,7 +21,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job05_WorkActions_ListTheUsersActions_AndOpenTheirLists()
+        public void WorkActions_ListTheUsersActions_AndOpenTheirLists()
         {
             var screen = Open(AppResources.RiskWorkActionMenuItem);
             var approvals = string.Format(Risk("RiskApprovalRequestNotifications"), 2);
@@ -39,7 +39,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job06_RiskRegister_ListsTheUsersRisks_AndOpensTheirSummaries()
+        public void RiskRegister_ListsTheUsersRisks_AndOpensTheirSummaries()
         {
             // The admin may see every risk.
             var screen = Open(AppResources.risk_register);
@@ -64,7 +64,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job07_ApprovalRequests_FilterByTypeAndRequestType()
+        public void ApprovalRequests_FilterByTypeAndRequestType()
         {
             var screen = Open(Risk("RiskApprovalListMenuItem"));
             Shows(screen, $"items: [0] {Risk("PendingAtMe")}, [1] {Risk("PendingAtMyTeam")}");
@@ -93,7 +93,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job08_RiskSummary_ShowsTheRiskAndItsPlanFile_AndApprovesTheRequest()
+        public void RiskSummary_ShowsTheRiskAndItsPlanFile_AndApprovesTheRequest()
         {
             Open(Risk("RiskApprovalListMenuItem"));
             SearchRequests();
@@ -123,7 +123,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job09_RiskDiscussions_ListTheRisksBoards_AndStartOneWithItsPeople()
+        public void RiskDiscussions_ListTheRisksBoards_AndStartOneWithItsPeople()
         {
             Open(AppResources.risk_register);
             Tap("label \"Portal vendor delivers late\"");

@@ -1,6 +1,6 @@
 /*
- * Jobs 20-23 (plan details by levels and by balanced scorecards, an item's 360 dashboard, KPI
- * readings, the plan dashboard), then the KPI readings' dates for each calculation frequency.
+ * Plan details by levels and by balanced scorecards, an item's 360 dashboard, KPI readings and
+ * the plan dashboard, then the KPI readings' dates for each calculation frequency.
  */
 using System;
 using System.Globalization;
@@ -47,7 +47,7 @@ namespace calronor.Tests
         static string Day(DateTime date) => "date picker " + D(date);
 
         [Fact]
-        public void Job20_PlanDetails_ByLevelsDownToProjects_AndByScorecardCategories()
+        public void PlanDetails_ByLevelsDownToProjects_AndByScorecardCategories()
         {
             // While the web service fails, the plan's page stays usable.
             SignIn();
@@ -96,7 +96,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job21_ItemDashboard360_GaugesBudgetsRisksAndKPIs()
+        public void ItemDashboard360_GaugesBudgetsRisksAndKPIs()
         {
             var screen = ThemeDashboard();
             Assert.IsType<StrategicItemDashboard360>(Phone.CurrentPage);
@@ -114,7 +114,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job22_KPIReadings_DatesByFrequency_ReadingsChart_AndADateChangeReloads()
+        public void KPIReadings_DatesByFrequency_ReadingsChart_AndADateChangeReloads()
         {
             ThemeDashboard();
             var screen = Tap("Share of online transactions (%) = 8.86 [tap]");
@@ -152,7 +152,7 @@ namespace calronor.Tests
         }
 
         [Fact]
-        public void Job23_PlanDashboard_EachTabLoadsItsFourCharts()
+        public void PlanDashboard_EachTabLoadsItsFourCharts()
         {
             Open(AppResources.StrategicPlanning);
             var screen = Tap("ic_dashboard.png [tap]");
