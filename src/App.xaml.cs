@@ -85,8 +85,8 @@ namespace calronor
 
             }
 
-            // Returning true keeps Device.StartTimer repeating. The checks run on every tick, even
-            // when no one is signed in.
+            // Returning true keeps Device.StartTimer repeating. The checks run only while someone
+            // is signed in.
             return true;
         }
 

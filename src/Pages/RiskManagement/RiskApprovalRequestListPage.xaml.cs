@@ -28,7 +28,7 @@ namespace calronor.Pages.RiskManagement
         public RiskApprovalRequestListPage (bool sentForMe = false)
 		{
 			InitializeComponent();
-            // set page title, and show back button
+            // set page title, without a back button
             AppUtils.AddPageTitle(pageTitleStackLayout, calronor.Resx.RiskResources.RiskApprovalListMenuItem, this, false);
 
             this.SentForMe = sentForMe;
