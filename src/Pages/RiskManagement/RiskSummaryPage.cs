@@ -156,7 +156,7 @@ namespace calronor.Pages.RiskManagement
             }
         }
 
-        static Grid ConfigureAndSetGridLabels(View v1, View v2)
+        static Grid ConfigureAndSetGridLabels(View first, View second)
         {
             Grid grid = new Grid();
             grid.RowSpacing = 0;
@@ -168,13 +168,13 @@ namespace calronor.Pages.RiskManagement
 
             if (DataManager.IsArabic)
             {
-                grid.Children.Add(v2);
-                grid.Children.Add(v1, 1, 0);
+                grid.Children.Add(second);
+                grid.Children.Add(first, 1, 0);
             }
             else
             {
-                grid.Children.Add(v1);
-                grid.Children.Add(v2, 1, 0);
+                grid.Children.Add(first);
+                grid.Children.Add(second, 1, 0);
 
             }
 
